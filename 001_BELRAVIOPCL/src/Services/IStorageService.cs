@@ -1,0 +1,7 @@
+namespace BELRAVIO.PCL.Services
+{
+    public interface IStorageService
+    {
+        string GetPathForFileAsync(string file);
+    }
+}
