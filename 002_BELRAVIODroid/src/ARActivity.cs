@@ -5,16 +5,13 @@ using System;
 using System.IO;
 using System.Net;
 
-using Xamarin.Utilities.Store;
 using BELRAVIO.PCL.ViewModel;
-using BELRAVIO.Droid.Renderers;
 
 using Wikitude.Architect;
 using Android.Content;
 using Android.Runtime;
 using BELRAVIO.PCL.Models;
 
-using BELRAVIO.PCL.Data;
 
 namespace BELRAVIO.Droid
 {

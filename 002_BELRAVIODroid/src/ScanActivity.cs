@@ -28,13 +28,9 @@ using Android.Views.Animations;
 using System.Collections.Generic;
 using Plugin.Connectivity;
 using Android.Content.PM;
-using Android.Media;
-using Android.Support.V4.App;
 using Java.Lang;
 using AndroidHUD;
-using Xamarin.Utilities.Store;
 using PCLStorage;
-using PdfViewLibrary.Core.Helpers;
 using Camera = Android.Hardware.Camera;
 
 namespace BELRAVIO.Droid

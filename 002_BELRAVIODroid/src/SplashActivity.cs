@@ -12,8 +12,6 @@ using Android.App;
 using Android.OS;
 using Android.Util;
 using Android.Views;
-using Tesseract.Droid;
-using Xamarin.Utilities.Store;
 using Android.Content.PM;
 using Flurry.Analytics.Portable;
 using BELRAVIO.Droid.Helpers;

@@ -28,7 +28,7 @@ namespace BELRAVIO.PCL.Helpers
             IFolder folder = await rootFolder.CreateFolderAsync(folderName, CreationCollisionOption.OpenIfExists);
             IFile file = await folder.CreateFileAsync(name, CreationCollisionOption.ReplaceExisting);
 
-            using (Stream streamToWriteTo = await file.OpenAsync(FileAccess.ReadAndWrite))
+            using (Stream streamToWriteTo = await file.OpenAsync(PCLStorage.FileAccess.ReadAndWrite))
             {
                 streamToWriteTo.Write(data, 0, data.Length);
             }

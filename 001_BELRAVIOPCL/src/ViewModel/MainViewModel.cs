@@ -17,7 +17,6 @@ using BELRAVIO.PCL.DataAccess;
 using BELRAVIO.PCL.Helpers;
 using BELRAVIO.PCL.Items;
 using BELRAVIO.PCL.Models;
-using BELRAVIO.PCL.Resources;
 using BELRAVIO.PCL.Services;
 
 namespace BELRAVIO.PCL.ViewModel

@@ -40,7 +40,7 @@ namespace BELRAVIO.PCL.ViewModel
                 SimpleIoc.Default.Register<IDataService, DataService>();
                 SimpleIoc.Default.Register<IRestApi>(() => RestService.For<IRestApi>(new HttpClient(new HttpClientHandler { AutomaticDecompression = System.Net.DecompressionMethods.GZip })
                 {
-                    BaseAddress = new Uri("https://techscanner-api.example"),
+                    BaseAddress = new Uri(Environment.GetEnvironmentVariable("BELRAVIO_API") ?? Constants.ServerAdress),
                     DefaultRequestHeaders =
                     {
                         Accept = { new MediaTypeWithQualityHeaderValue("application/json")}

@@ -8,7 +8,6 @@ using System.ComponentModel;
 using Android.Content;
 using Android.Views;
 using AndroidHUD;
-using BELRAVIO.PCL.Common;
 using Android.Content.PM;
 using BELRAVIO.PCL.Models;
 using System;

@@ -1,0 +1,77 @@
+/*
+ * Stand-in for tess-two's TessBaseAPI (Com.Googlecode.Tesseract.Android), handed on to Debian's
+ * libtesseract5 through its C API. Debian's eng.traineddata holds only the LSTM model, so the
+ * engine mode that Init asks for is mapped to the default engine.
+ */
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+using Android.Graphics;
+
+namespace Com.Googlecode.Tesseract.Android
+{
+    public class TessBaseAPI : Java.Lang.Object
+    {
+        const string Library = "libtesseract.so.5";
+        const int DefaultEngine = 3;
+        IntPtr handle = TessBaseAPICreate();
+        byte[] image;
+        GCHandle pinned;
+
+        public bool Init(string datapath, string language, int ocrEngineMode) =>
+            TessBaseAPIInit2(handle, Path.Combine(datapath, "tessdata"), language, DefaultEngine) == 0;
+
+        public bool SetVariable(string var, string value) => TessBaseAPISetVariable(handle, var, value) != 0;
+
+        public void SetImage(Bitmap bmp)
+        {
+            Unpin();
+            image = new byte[bmp.Width * bmp.Height];
+            for (var i = 0; i < image.Length; i++)
+                image[i] = (byte)(bmp.Pixels[i] & 0xff);
+            pinned = GCHandle.Alloc(image, GCHandleType.Pinned);
+            TessBaseAPISetImage(handle, pinned.AddrOfPinnedObject(), bmp.Width, bmp.Height, 1, bmp.Width);
+        }
+
+        public void SetRectangle(int left, int top, int width, int height) => TessBaseAPISetRectangle(handle, left, top, width, height);
+
+        public string UTF8Text
+        {
+            get
+            {
+                var text = TessBaseAPIGetUTF8Text(handle);
+                if (text == IntPtr.Zero)
+                    return string.Empty;
+                var result = Marshal.PtrToStringUTF8(text);
+                TessDeleteText(text);
+                return result;
+            }
+        }
+
+        public void End()
+        {
+            if (handle == IntPtr.Zero)
+                return;
+            TessBaseAPIEnd(handle);
+            TessBaseAPIDelete(handle);
+            handle = IntPtr.Zero;
+            Unpin();
+        }
+
+        void Unpin()
+        {
+            if (pinned.IsAllocated)
+                pinned.Free();
+        }
+
+        [DllImport(Library)] static extern IntPtr TessBaseAPICreate();
+        [DllImport(Library)] static extern int TessBaseAPIInit2(IntPtr handle, string datapath, string language, int oem);
+        [DllImport(Library)] static extern int TessBaseAPISetVariable(IntPtr handle, string name, string value);
+        [DllImport(Library)] static extern void TessBaseAPISetImage(IntPtr handle, IntPtr imagedata, int width, int height, int bytesPerPixel, int bytesPerLine);
+        [DllImport(Library)] static extern void TessBaseAPISetRectangle(IntPtr handle, int left, int top, int width, int height);
+        [DllImport(Library)] static extern IntPtr TessBaseAPIGetUTF8Text(IntPtr handle);
+        [DllImport(Library)] static extern void TessDeleteText(IntPtr text);
+        [DllImport(Library)] static extern void TessBaseAPIEnd(IntPtr handle);
+        [DllImport(Library)] static extern void TessBaseAPIDelete(IntPtr handle);
+    }
+}
