@@ -29,35 +29,43 @@ namespace BELRAVIO.Droid
 			public const int detail_image_bg = 0x7f05000b;
 			public const int detail_pager = 0x7f05000c;
 			public const int detail_productdesc = 0x7f05000d;
-			public const int Fav = 0x7f05000e;
-			public const int favButton = 0x7f05000f;
-			public const int featureName = 0x7f050010;
-			public const int featureValue = 0x7f050011;
-			public const int groupName = 0x7f050012;
-			public const int Home = 0x7f050013;
-			public const int lvCategories = 0x7f050014;
-			public const int mask = 0x7f050015;
-			public const int modelList = 0x7f050016;
-			public const int Name = 0x7f050017;
-			public const int plateButton = 0x7f050018;
-			public const int plateField = 0x7f050019;
-			public const int powerTextView = 0x7f05001a;
-			public const int RAbutton = 0x7f05001b;
-			public const int refButton = 0x7f05001c;
-			public const int refField = 0x7f05001d;
-			public const int Scan = 0x7f05001e;
-			public const int scanButton = 0x7f05001f;
-			public const int scann_in_progress = 0x7f050020;
-			public const int simpleImageView = 0x7f050021;
-			public const int Space = 0x7f050022;
-			public const int stop_button_scan = 0x7f050023;
-			public const int Title = 0x7f050024;
-			public const int TitleRedirect = 0x7f050025;
-			public const int Troisdbutton = 0x7f050026;
-			public const int typeList = 0x7f050027;
-			public const int vehicleList = 0x7f050028;
-			public const int Web = 0x7f050029;
-			public const int webView3D = 0x7f05002a;
+			public const int familiesList = 0x7f05000e;
+			public const int Fav = 0x7f05000f;
+			public const int favButton = 0x7f050010;
+			public const int favCode = 0x7f050011;
+			public const int favDesc = 0x7f050012;
+			public const int favoritesList = 0x7f050013;
+			public const int featureName = 0x7f050014;
+			public const int featureValue = 0x7f050015;
+			public const int groupName = 0x7f050016;
+			public const int Home = 0x7f050017;
+			public const int itemLabel = 0x7f050018;
+			public const int lvCategories = 0x7f050019;
+			public const int mask = 0x7f05001a;
+			public const int modelList = 0x7f05001b;
+			public const int Name = 0x7f05001c;
+			public const int noticesList = 0x7f05001d;
+			public const int plateButton = 0x7f05001e;
+			public const int plateField = 0x7f05001f;
+			public const int powerTextView = 0x7f050020;
+			public const int productsList = 0x7f050021;
+			public const int RAbutton = 0x7f050022;
+			public const int refButton = 0x7f050023;
+			public const int refField = 0x7f050024;
+			public const int registration = 0x7f050025;
+			public const int Scan = 0x7f050026;
+			public const int scanButton = 0x7f050027;
+			public const int scann_in_progress = 0x7f050028;
+			public const int simpleImageView = 0x7f050029;
+			public const int Space = 0x7f05002a;
+			public const int stop_button_scan = 0x7f05002b;
+			public const int Title = 0x7f05002c;
+			public const int TitleRedirect = 0x7f05002d;
+			public const int Troisdbutton = 0x7f05002e;
+			public const int typeList = 0x7f05002f;
+			public const int vehicleList = 0x7f050030;
+			public const int Web = 0x7f050031;
+			public const int webView3D = 0x7f050032;
 		}
 
 		public partial class Layout
@@ -72,13 +80,20 @@ namespace BELRAVIO.Droid
 			public const int DetailGroupItem = 0x7f030007;
 			public const int DetailImageItem = 0x7f030008;
 			public const int DetailsHeader = 0x7f030009;
-			public const int Main = 0x7f03000a;
-			public const int scan = 0x7f03000b;
-			public const int SpinnerItem = 0x7f03000c;
-			public const int SpinnerItemDropDown = 0x7f03000d;
-			public const int VehicleListItem = 0x7f03000e;
-			public const int VehicleView = 0x7f03000f;
-			public const int Webview = 0x7f030010;
+			public const int FamiliesView = 0x7f03000a;
+			public const int FavoriteListItem = 0x7f03000b;
+			public const int FavoritesView = 0x7f03000c;
+			public const int ListHeaderItem = 0x7f03000d;
+			public const int ListItem = 0x7f03000e;
+			public const int Main = 0x7f03000f;
+			public const int NoticesView = 0x7f030010;
+			public const int ProductsView = 0x7f030011;
+			public const int scan = 0x7f030012;
+			public const int SpinnerItem = 0x7f030013;
+			public const int SpinnerItemDropDown = 0x7f030014;
+			public const int VehicleListItem = 0x7f030015;
+			public const int VehicleView = 0x7f030016;
+			public const int Webview = 0x7f030017;
 		}
 
 		public partial class String
@@ -117,6 +132,9 @@ namespace BELRAVIO.Droid
 			public const int msg_error_scan_reference = 0x7f06001f;
 			public const int msg_error_scan_reference_connection = 0x7f060020;
 			public const int retour_home_page = 0x7f060021;
+			public const int notices_title = 0x7f060022;
+			public const int loadingNotice = 0x7f060023;
+			public const int noticeNotLoaded = 0x7f060024;
 		}
 
 		public partial class Style

@@ -36,6 +36,11 @@ namespace BELRAVIO.Droid
             nav.Configure(ViewModelLocator.ScanPageKey, typeof(ScanActivity));
             nav.Configure(ViewModelLocator.WebviewPageKey, typeof(WebviewActivity));
             nav.Configure(ViewModelLocator.VehiclePageKey, typeof(VehicleActivity));
+            nav.Configure(ViewModelLocator.FavoritesPageKey, typeof(FavoritesActivity));
+            nav.Configure(ViewModelLocator.FamiliesPageKey, typeof(FamiliesActivity));
+            nav.Configure(ViewModelLocator.ProductsPageKey, typeof(ProductsActivity));
+            nav.Configure(ViewModelLocator.NoticesPageKey, typeof(NoticesActivity));
+            nav.Configure(ViewModelLocator.PdfPageKey, typeof(PdfActivity));
 
             SimpleIoc.Default.Register<INavigationService>(() => nav);
             SimpleIoc.Default.Register<IDialogService, DialogService>();

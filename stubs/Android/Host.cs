@@ -297,13 +297,23 @@ namespace Android.Host
                     Print(screen, child, depth);
         }
 
+        static void Act<T>(T view, Action<T> action) => RunOnMain(() => action(view));
+
+        // The view with that id name on the screen, looked up on the main thread.
         static T Find<T>(string name) where T : View
         {
+            T found = null;
             var id = ResourceId("Id", name);
+            RunOnMain(() => found = FindOnMain<T>(id));
+            return found ?? throw new ArgumentException("no " + typeof(T).Name + " " + name + " on the screen");
+        }
+
+        static T FindOnMain<T>(int id) where T : View
+        {
             var top = Top;
             var roots = new[] { top?.ActionBar.ShowCustom == true ? top.ActionBar.CustomView : null, top?.ContentView };
             var view = roots.Where(r => r != null).SelectMany(Walk).FirstOrDefault(v => v.Id == id && v.Visibility != ViewStates.Gone);
-            return view as T ?? throw new ArgumentException("no " + typeof(T).Name + " " + name + " on the screen");
+            return view as T;
         }
 
         class MenuItem : IMenuItem
@@ -323,13 +333,13 @@ namespace Android.Host
                 switch (words[0])
                 {
                     case "screen": break;
-                    case "tap": RunOnMain(() => Find<View>(words[1]).PerformClick()); break;
-                    case "type": RunOnMain(() => Find<TextView>(words[1]).Text = words.Length > 2 ? words[2] : string.Empty); break;
-                    case "item": RunOnMain(() => { var list = Find<ListView>(words[1]); list.PerformItemClick(list.Row(Number(2)), Number(2), Number(2)); }); break;
-                    case "longpress": RunOnMain(() => Find<ListView>(words[1]).PerformLongClick(Number(2))); break;
-                    case "select": RunOnMain(() => Find<Spinner>(words[1]).SetSelection(Number(2))); break;
-                    case "group": RunOnMain(() => Find<ExpandableListView>(words[1]).PerformGroupClick(Number(2))); break;
-                    case "child": RunOnMain(() => Find<ExpandableListView>(words[1]).PerformChildClick(Number(2), int.Parse(words[2].Split(' ')[1]))); break;
+                    case "tap": Act(Find<View>(words[1]), v => v.PerformClick()); break;
+                    case "type": Act(Find<TextView>(words[1]), v => v.Text = words.Length > 2 ? words[2] : string.Empty); break;
+                    case "item": Act(Find<ListView>(words[1]), v => v.PerformItemClick(v.Row(Number(2)), Number(2), Number(2))); break;
+                    case "longpress": Act(Find<ListView>(words[1]), v => v.PerformLongClick(Number(2))); break;
+                    case "select": Act(Find<Spinner>(words[1]), v => v.SetSelection(Number(2))); break;
+                    case "group": Act(Find<ExpandableListView>(words[1]), v => v.PerformGroupClick(Number(2))); break;
+                    case "child": Act(Find<ExpandableListView>(words[1]), v => v.PerformChildClick(Number(2), int.Parse(words[2].Split(' ')[1]))); break;
                     case "back": RunOnMain(() => Top?.OnBackPressed()); break;
                     case "up": RunOnMain(() => Top?.OnOptionsItemSelected(new MenuItem { ItemId = Android.Resource.Id.Home })); break;
                     case "ok":
