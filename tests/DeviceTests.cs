@@ -138,5 +138,61 @@ namespace BELRAVIO.Tests
             Assert.Equal("placeholder CA1234.wt3", File.ReadAllText(Path.Combine(device.Data, "RA", "assets", "model.wt3")));
             Assert.Equal("placeholder CA1234.wtc", File.ReadAllText(Path.Combine(device.Data, "RA", "CA1234", "assets", "marker.wtc")));
         }
+
+        [Fact]
+        public void FavoriteIsSavedListedOpenedOfflineAndDeleted()
+        {
+            using var device = new DeviceConsole(server);
+            Open(device, "CA1234");
+            var screen = device.Do("tap Fav");
+            Assert.Contains("Fav: image @drawable/Icon_Fav_Act", screen);
+            Assert.Contains("toast: Référence ajoutée aux favoris", screen);
+            Assert.True(File.Exists(Path.Combine(device.Data, "pdf", "CA1234-guide.pdf")));
+            Assert.True(File.Exists(Path.Combine(device.Data, "img", "CA1234.png")));
+            device.Do("back");
+            Assert.Contains("[0] CA1234 | Kit de distribution", device.Do("tap favButton"));
+
+            screen = device.Do("item favoritesList 0");
+            Assert.Contains("Fav: image @drawable/Icon_Fav_Act", screen);
+            Assert.Contains("detail_image: image file://" + Path.Combine(device.Data, "img", "CA1234.png"), screen);
+            var pdf = Path.Combine(device.Data, "pdf", "CA1234-guide.pdf");
+            Assert.Contains("child 0.0 Notice de montage | " + pdf, device.Do("group lvCategories 0"));
+            Assert.Contains("intent: android.intent.action.VIEW file://" + pdf + " (application/pdf)", device.Do("child lvCategories 0 0"));
+            device.Do("back");
+            Assert.DoesNotContain("[0]", device.Do("longpress favoritesList 0"));
+        }
+
+        [Fact]
+        public void UnsavingFromTheDetailTellsIt()
+        {
+            using var device = new DeviceConsole(server);
+            Open(device, "RL500");
+            device.Do("group lvCategories 0");
+            var download = Path.Combine(device.Data, "pdf", "RL500-guide.pdf");
+            Assert.Contains("intent: android.intent.action.VIEW file://" + download + " (application/pdf)", device.Do("child lvCategories 0 0"));
+            device.Do("tap Fav");
+            var screen = device.Do("tap Fav");
+            Assert.Contains("Fav: image @drawable/Icon_Fav\n", screen.Replace("\r", ""));
+            Assert.Contains("toast: Référence retirée des favoris", screen);
+        }
+
+        [Theory]
+        [InlineData("AB-123-CD", "[2] Galet tendeur", "[1] CA1234\n===")]
+        [InlineData("VF1BB05CF12345678", "[1] Kit de distribution", "[1] CA1234\n  [2] CA2000")]
+        public void PlateOrVinListsFamiliesProductsThenOpensAReference(string id, string family, string references)
+        {
+            using var device = new DeviceConsole(server);
+            device.Do("type plateField " + id);
+            var screen = device.Do("tap plateButton");
+            Assert.StartsWith("=== FamiliesActivity", screen);
+            Assert.Contains("[0] Distribution", screen);
+            Assert.Contains(family, screen);
+            Assert.StartsWith("=== FamiliesActivity", device.Do("item familiesList 0"));
+            screen = device.Do("item familiesList 1").Replace("\r", "");
+            Assert.Contains("registration: " + id, screen);
+            Assert.Contains("[0] Kit de distribution", screen);
+            Assert.Contains(references, screen);
+            Assert.Contains("Title: CA1234", device.Do("item productsList 1"));
+        }
     }
 }
