@@ -297,8 +297,7 @@ namespace BELRAVIO.Droid
 			image.Dispose();
 
 			// A match sets finish so no new frame is decoded, shows a status HUD and releases the
-			// camera. ShowRefCommand then receives the whole cleaned line, not only the matched
-			// reference.
+			// camera. ShowRefCommand then receives the matched reference.
 			if (utf8Text != string.Empty)
 			{
 				finish = true;
@@ -309,9 +308,9 @@ namespace BELRAVIO.Droid
 		}
 
 		/// <summary>
-		/// Returns the first OCR line that, with all whitespace removed, contains any entry of
-		/// ReferenceList; otherwise it returns the empty string. For example, the line "AB 12-34X"
-		/// is cleaned to "AB12-34X" and returned when the list holds "AB12-34". Lines are tried in
+		/// Returns the first entry of ReferenceList that an OCR line, with all whitespace removed,
+		/// contains; otherwise it returns the empty string. For example, the line "AB 12-34X" is
+		/// cleaned to "AB12-34X" and "AB12-34" is returned when the list holds it. Lines are tried in
 		/// order, and for each line the list is tried in order.
 		/// </summary>
 		string DecodeReference(string utf8text)
@@ -326,7 +325,7 @@ namespace BELRAVIO.Droid
 					if (lineClean.Contains(reference))
 					{
 						Flurry.Analytics.Portable.AnalyticsApi.LogEvent("ScannReferenceFound", new Dictionary<string, string> { {"Reference:", lineClean } });
-						return lineClean;
+						return reference;
 					}
 				}
 			}

@@ -34,6 +34,8 @@ namespace Android.Hardware
 
         public static int NumberOfCameras => Device.CameraCount;
 
+        internal static bool IsOpen => opened != null;
+
         public class CameraInfo : Java.Lang.Object
         {
             public CameraFacing Facing { get; set; }

@@ -276,6 +276,8 @@ namespace Android.Host
                     screen.AppendLine("dialog: " + dialog.Title + " | " + dialog.Message + " | [" + dialog.Button + "]");
                 if (Hud != null)
                     screen.AppendLine("hud: " + Hud);
+                if (Android.Hardware.Camera.IsOpen)
+                    screen.AppendLine("camera: open");
                 while (shown.TryDequeue(out var line))
                     screen.AppendLine(line);
             });

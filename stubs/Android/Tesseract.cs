@@ -16,6 +16,7 @@ namespace Com.Googlecode.Tesseract.Android
         const int DefaultEngine = 3;
         IntPtr handle = TessBaseAPICreate();
         byte[] image;
+        int width;
         GCHandle pinned;
 
         public bool Init(string datapath, string language, int ocrEngineMode) =>
@@ -25,15 +26,24 @@ namespace Com.Googlecode.Tesseract.Android
 
         public void SetImage(Bitmap bmp)
         {
-            Unpin();
             image = new byte[bmp.Width * bmp.Height];
             for (var i = 0; i < image.Length; i++)
                 image[i] = (byte)(bmp.Pixels[i] & 0xff);
-            pinned = GCHandle.Alloc(image, GCHandleType.Pinned);
-            TessBaseAPISetImage(handle, pinned.AddrOfPinnedObject(), bmp.Width, bmp.Height, 1, bmp.Width);
+            width = bmp.Width;
+            SetRectangle(0, 0, bmp.Width, bmp.Height);
         }
 
-        public void SetRectangle(int left, int top, int width, int height) => TessBaseAPISetRectangle(handle, left, top, width, height);
+        // Tesseract is handed the rectangle's own pixels: given a band as wide as the picture
+        // through TessBaseAPISetRectangle, libtesseract 5.0 reads nothing.
+        public void SetRectangle(int left, int top, int width, int height)
+        {
+            Unpin();
+            var band = new byte[width * height];
+            for (var y = 0; y < height; y++)
+                Array.Copy(image, (top + y) * this.width + left, band, y * width, width);
+            pinned = GCHandle.Alloc(band, GCHandleType.Pinned);
+            TessBaseAPISetImage(handle, pinned.AddrOfPinnedObject(), width, height, 1, width);
+        }
 
         public string UTF8Text
         {
@@ -68,7 +78,6 @@ namespace Com.Googlecode.Tesseract.Android
         [DllImport(Library)] static extern int TessBaseAPIInit2(IntPtr handle, string datapath, string language, int oem);
         [DllImport(Library)] static extern int TessBaseAPISetVariable(IntPtr handle, string name, string value);
         [DllImport(Library)] static extern void TessBaseAPISetImage(IntPtr handle, IntPtr imagedata, int width, int height, int bytesPerPixel, int bytesPerLine);
-        [DllImport(Library)] static extern void TessBaseAPISetRectangle(IntPtr handle, int left, int top, int width, int height);
         [DllImport(Library)] static extern IntPtr TessBaseAPIGetUTF8Text(IntPtr handle);
         [DllImport(Library)] static extern void TessDeleteText(IntPtr text);
         [DllImport(Library)] static extern void TessBaseAPIEnd(IntPtr handle);
