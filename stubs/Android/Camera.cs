@@ -39,7 +39,6 @@ namespace Android.Hardware
         public class CameraInfo : Java.Lang.Object
         {
             public CameraFacing Facing { get; set; }
-            public int Orientation { get; set; }
         }
 
         public class Size : Java.Lang.Object
@@ -73,7 +72,6 @@ namespace Android.Hardware
             if (cameraId >= NumberOfCameras)
                 throw new ArgumentException("No camera " + cameraId);
             cameraInfo.Facing = CameraFacing.Back;
-            cameraInfo.Orientation = 90;
         }
 
         public static Camera Open(int cameraId)

@@ -127,8 +127,6 @@ namespace Android.Content
 
         readonly Dictionary<string, string> extras = new Dictionary<string, string>();
 
-        public Intent() { }
-
         public Intent(string action) { Action = action; }
 
         public Intent(string action, Android.Net.Uri uri) { Action = action; Data = uri; }

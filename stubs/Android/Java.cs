@@ -17,9 +17,7 @@ namespace Java.Lang
 
         public override string ToString() => text ?? base.ToString();
 
-        public void Dispose() => Dispose(true);
-
-        protected virtual void Dispose(bool disposing) { }
+        public void Dispose() { }
     }
 }
 

@@ -20,8 +20,6 @@ namespace GalaSoft.MvvmLight.Views
     {
         public static ActivityBase CurrentActivity { get; private set; }
 
-        public string ActivityKey { get; internal set; }
-
         public static void GoBack() => Device.Post(() => CurrentActivity?.OnBackPressed());
 
         protected override void OnResume()

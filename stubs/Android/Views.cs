@@ -114,11 +114,7 @@ namespace Android.Views
 
         public ViewGroup(Context context) : base(context) { }
 
-        public int ChildCount => children.Count;
-
         public void AddView(View child) => children.Add(child);
-
-        public View GetChildAt(int index) => children[index];
 
         internal override IEnumerable<View> Children => children;
     }

@@ -110,11 +110,6 @@ namespace Android.Widget
         public FrameLayout(Context context) : base(context) { }
     }
 
-    public class Space : View
-    {
-        public Space(Context context) : base(context) { }
-    }
-
     public class TextView : View
     {
         public TextView(Context context) : base(context) { }
@@ -319,38 +314,19 @@ namespace Android.Widget
             public long Id { get; }
         }
 
-        public class ItemLongClickEventArgs : EventArgs
+        public class ItemLongClickEventArgs : ItemClickEventArgs
         {
-            public ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id)
+            public ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id) : base(parent, view, position, id)
             {
                 Handled = handled;
-                Parent = parent;
-                View = view;
-                Position = position;
-                Id = id;
             }
 
             public bool Handled { get; set; }
-            public AdapterView Parent { get; }
-            public View View { get; }
-            public int Position { get; }
-            public long Id { get; }
         }
 
-        public class ItemSelectedEventArgs : EventArgs
+        public class ItemSelectedEventArgs : ItemClickEventArgs
         {
-            public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id)
-            {
-                Parent = parent;
-                View = view;
-                Position = position;
-                Id = id;
-            }
-
-            public AdapterView Parent { get; }
-            public View View { get; }
-            public int Position { get; }
-            public long Id { get; }
+            public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id) : base(parent, view, position, id) { }
         }
     }
 
@@ -412,8 +388,6 @@ namespace Android.Widget
         public void SetAdapter(BaseExpandableListAdapter adapter) => this.adapter = adapter;
 
         public void SetGroupIndicator(Drawable groupIndicator) { }
-
-        public bool IsGroupExpanded(int groupPosition) => expanded.Contains(groupPosition);
 
         internal void PerformGroupClick(int groupPosition)
         {

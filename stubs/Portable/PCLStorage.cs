@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace PCLStorage
 {
-    public enum CreationCollisionOption { GenerateUniqueName, ReplaceExisting, FailIfExists, OpenIfExists }
+    public enum CreationCollisionOption { ReplaceExisting, OpenIfExists }
 
     public enum ExistenceCheckResult { NotFound, FileExists, FolderExists }
 
@@ -67,13 +67,8 @@ namespace PCLStorage
         public Task<IFolder> CreateFolderAsync(string desiredName, CreationCollisionOption option)
         {
             var path = System.IO.Path.Combine(Path, desiredName);
-            if (Directory.Exists(path))
-            {
-                if (option == CreationCollisionOption.FailIfExists)
-                    throw new IOException("Folder already exists: " + path);
-                if (option == CreationCollisionOption.ReplaceExisting)
-                    Directory.Delete(path, true);
-            }
+            if (Directory.Exists(path) && option == CreationCollisionOption.ReplaceExisting)
+                Directory.Delete(path, true);
             Directory.CreateDirectory(path);
             return Task.FromResult<IFolder>(new DiskFolder(path));
         }
@@ -81,8 +76,6 @@ namespace PCLStorage
         public Task<IFile> CreateFileAsync(string desiredName, CreationCollisionOption option)
         {
             var path = System.IO.Path.Combine(Path, desiredName);
-            if (File.Exists(path) && option == CreationCollisionOption.FailIfExists)
-                throw new IOException("File already exists: " + path);
             if (!File.Exists(path) || option == CreationCollisionOption.ReplaceExisting)
                 File.WriteAllBytes(path, new byte[0]);
             return Task.FromResult<IFile>(new DiskFile(path));
