@@ -45,6 +45,7 @@ namespace BELRAVIO.Tests
         {
             using var device = new DeviceConsole(server);
             device.Do("tap scanButton");
+            Wait.Until(() => device.Do("screen").Contains("camera: open"));
             var screen = device.Do("tap stop_button_scan");
             Assert.StartsWith("=== MainActivity", screen);
             Assert.DoesNotContain("camera: open", screen);

@@ -10,14 +10,15 @@ using Android.Graphics;
 
 namespace Com.Googlecode.Tesseract.Android
 {
+    // One call at a time: End waits for a recognition under way, and calls after it do nothing.
     public class TessBaseAPI : Java.Lang.Object
     {
         const string Library = "libtesseract.so.5";
         const int DefaultEngine = 3;
+        readonly object locker = new object();
         IntPtr handle = TessBaseAPICreate();
         byte[] image;
         int width;
-        GCHandle pinned;
 
         public bool Init(string datapath, string language, int ocrEngineMode) =>
             TessBaseAPIInit2(handle, Path.Combine(datapath, "tessdata"), language, DefaultEngine) == 0;
@@ -37,47 +38,48 @@ namespace Com.Googlecode.Tesseract.Android
         // through TessBaseAPISetRectangle, libtesseract 5.0 reads nothing.
         public void SetRectangle(int left, int top, int width, int height)
         {
-            Unpin();
             var band = new byte[width * height];
             for (var y = 0; y < height; y++)
                 Array.Copy(image, (top + y) * this.width + left, band, y * width, width);
-            pinned = GCHandle.Alloc(band, GCHandleType.Pinned);
-            TessBaseAPISetImage(handle, pinned.AddrOfPinnedObject(), width, height, 1, width);
+            lock (locker)
+            {
+                if (handle != IntPtr.Zero)
+                    TessBaseAPISetImage(handle, band, width, height, 1, width);
+            }
         }
 
         public string UTF8Text
         {
             get
             {
-                var text = TessBaseAPIGetUTF8Text(handle);
-                if (text == IntPtr.Zero)
-                    return string.Empty;
-                var result = Marshal.PtrToStringUTF8(text);
-                TessDeleteText(text);
-                return result;
+                lock (locker)
+                {
+                    var text = handle == IntPtr.Zero ? IntPtr.Zero : TessBaseAPIGetUTF8Text(handle);
+                    if (text == IntPtr.Zero)
+                        return string.Empty;
+                    var result = Marshal.PtrToStringUTF8(text);
+                    TessDeleteText(text);
+                    return result;
+                }
             }
         }
 
         public void End()
         {
-            if (handle == IntPtr.Zero)
-                return;
-            TessBaseAPIEnd(handle);
-            TessBaseAPIDelete(handle);
-            handle = IntPtr.Zero;
-            Unpin();
-        }
-
-        void Unpin()
-        {
-            if (pinned.IsAllocated)
-                pinned.Free();
+            lock (locker)
+            {
+                if (handle == IntPtr.Zero)
+                    return;
+                TessBaseAPIEnd(handle);
+                TessBaseAPIDelete(handle);
+                handle = IntPtr.Zero;
+            }
         }
 
         [DllImport(Library)] static extern IntPtr TessBaseAPICreate();
         [DllImport(Library)] static extern int TessBaseAPIInit2(IntPtr handle, string datapath, string language, int oem);
         [DllImport(Library)] static extern int TessBaseAPISetVariable(IntPtr handle, string name, string value);
-        [DllImport(Library)] static extern void TessBaseAPISetImage(IntPtr handle, IntPtr imagedata, int width, int height, int bytesPerPixel, int bytesPerLine);
+        [DllImport(Library)] static extern void TessBaseAPISetImage(IntPtr handle, byte[] imagedata, int width, int height, int bytesPerPixel, int bytesPerLine);
         [DllImport(Library)] static extern IntPtr TessBaseAPIGetUTF8Text(IntPtr handle);
         [DllImport(Library)] static extern void TessDeleteText(IntPtr text);
         [DllImport(Library)] static extern void TessBaseAPIEnd(IntPtr handle);
