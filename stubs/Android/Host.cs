@@ -25,6 +25,7 @@ namespace Android.Host
         static readonly List<Activity> stack = new List<Activity>();
         static readonly HashSet<Activity> stopped = new HashSet<Activity>();
         static readonly ConcurrentQueue<string> shown = new ConcurrentQueue<string>();
+        static readonly ConcurrentDictionary<string, Type> viewTypes = new ConcurrentDictionary<string, Type>();
         static Thread mainThread;
         static int busy;
         static int operations;
@@ -50,12 +51,10 @@ namespace Android.Host
         public static int ResourceId(string kind, string name) =>
             (int)(resourceClass.GetNestedType(kind).GetField(name) ?? throw new ArgumentException("No resource " + kind + "." + name)).GetValue(null);
 
-        public static Type ViewType(string tag)
-        {
-            var name = tag.Split('.').Last();
-            return AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
-                .First(t => t.Name == name && typeof(View).IsAssignableFrom(t));
-        }
+        // The view class of a layout tag, looked up once per tag.
+        public static Type ViewType(string tag) => viewTypes.GetOrAdd(tag.Split('.').Last(), name =>
+            AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
+                .First(t => t.Name == name && typeof(View).IsAssignableFrom(t)));
 
         public static IEnumerable<View> Walk(View root) => new[] { root }.Concat(root.Children.SelectMany(Walk));
 
@@ -191,7 +190,7 @@ namespace Android.Host
         {
             if (!stopped.Add(activity))
                 return;
-            foreach (var texture in Textures(activity).Where(t => t.Shows != null))
+            foreach (var texture in Textures(activity).Where(t => t.Surface != null))
                 texture.Detach();
             activity.PerformStop();
         }
@@ -289,7 +288,8 @@ namespace Android.Host
             if (view.Id != -1)
             {
                 var gone = view.Visibility == ViewStates.Gone;
-                screen.AppendLine(new string(' ', 2 * depth) + ResourceName("Id", view.Id) + ":" + (gone ? " (gone)" : view.Shows == null ? "" : " " + view.Shows));
+                var shows = gone ? "(gone)" : view.Shows;
+                screen.AppendLine(new string(' ', 2 * depth) + ResourceName("Id", view.Id) + ":" + (shows == null ? "" : " " + shows));
                 if (gone)
                     return;
                 depth++;
