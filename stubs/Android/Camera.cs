@@ -14,7 +14,7 @@ using Android.Host;
 
 namespace Android.Hardware
 {
-    public enum CameraFacing { Back = 0, Front = 1 }
+    public enum CameraFacing { Back = 0 }
 
     public class Camera : Java.Lang.Object
     {

@@ -16,7 +16,7 @@ namespace Android.OS
 
 namespace Android.Runtime
 {
-    public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
+    public enum JniHandleOwnership { DoNotTransfer = 0 }
 }
 
 namespace Android.Util
@@ -70,9 +70,9 @@ namespace Java.IO
 
 namespace Android.Content.PM
 {
-    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1 }
+    public enum ScreenOrientation { Portrait = 1 }
 
-    public enum UiOptions { None = 0, SplitActionBarWhenNarrow = 1 }
+    public enum UiOptions { SplitActionBarWhenNarrow = 1 }
 }
 
 namespace Android.Content.Res

@@ -66,13 +66,9 @@ namespace Android.Host
         {
             public override void Post(SendOrPostCallback d, object state) => Device.Post(() => d(state));
 
-            public override void Send(SendOrPostCallback d, object state) => RunOnMain(() => d(state));
-
             public override void OperationStarted() => Interlocked.Increment(ref operations);
 
             public override void OperationCompleted() => Interlocked.Decrement(ref operations);
-
-            public override SynchronizationContext CreateCopy() => this;
         }
 
         public static void Post(Action action) => queue.Add(action);
@@ -135,9 +131,7 @@ namespace Android.Host
             Post(() =>
             {
                 var type = app.GetTypes().First(t => t.GetCustomAttribute<ApplicationAttribute>() != null);
-                var application = (Application)(type.GetConstructor(new[] { typeof(IntPtr), typeof(Android.Runtime.JniHandleOwnership) }) != null
-                    ? Activator.CreateInstance(type, IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer)
-                    : Activator.CreateInstance(type));
+                var application = (Application)Activator.CreateInstance(type, IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer);
                 Application.Context = application;
                 application.OnCreate();
                 var launcher = app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
@@ -337,7 +331,7 @@ namespace Android.Host
                     case "screen": break;
                     case "tap": Act(Find<View>(words[1]), v => v.PerformClick()); break;
                     case "type": Act(Find<TextView>(words[1]), v => v.Text = words.Length > 2 ? words[2] : string.Empty); break;
-                    case "item": Act(Find<ListView>(words[1]), v => v.PerformItemClick(v.Row(Number(2)), Number(2), Number(2))); break;
+                    case "item": Act(Find<ListView>(words[1]), v => v.PerformItemClick(Number(2))); break;
                     case "longpress": Act(Find<ListView>(words[1]), v => v.PerformLongClick(Number(2))); break;
                     case "select": Act(Find<Spinner>(words[1]), v => v.SetSelection(Number(2))); break;
                     case "group": Act(Find<ExpandableListView>(words[1]), v => v.PerformGroupClick(Number(2))); break;
@@ -345,13 +339,16 @@ namespace Android.Host
                     case "back": RunOnMain(() => Top?.OnBackPressed()); break;
                     case "up": RunOnMain(() => Top?.OnOptionsItemSelected(new MenuItem { ItemId = Android.Resource.Id.Home })); break;
                     case "ok":
+                        Dialog closing = null;
                         RunOnMain(() =>
                         {
-                            var closing = dialog ?? throw new ArgumentException("no dialog open");
+                            closing = dialog;
                             dialog = null;
-                            closing.Callback?.Invoke();
-                            closing.Closed.SetResult(true);
+                            closing?.Callback?.Invoke();
+                            closing?.Closed.SetResult(true);
                         });
+                        if (closing == null)
+                            throw new ArgumentException("no dialog open");
                         break;
                     case "camera": LoadPicture(words[1]); break;
                     case "offline":

@@ -77,7 +77,7 @@ namespace BELRAVIO.Droid.Helpers
 
 namespace AndroidHUD
 {
-    public enum MaskType { None = 1, Clear = 2, Black = 3 }
+    public enum MaskType { Clear = 2, Black = 3 }
 
     public class AndHUD
     {
@@ -127,13 +127,8 @@ namespace Wikitude.Architect
 {
     public class StartupConfiguration : Java.Lang.Object
     {
-        public StartupConfiguration(string key, int features)
-        {
-            Key = key;
-            Features = features;
-        }
+        public StartupConfiguration(string key, int features) { Features = features; }
 
-        internal string Key { get; }
         internal int Features { get; }
     }
 

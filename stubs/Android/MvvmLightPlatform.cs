@@ -108,11 +108,9 @@ namespace GalaSoft.MvvmLight.Views
         public Task ShowMessage(string message, string title, string buttonText, Action afterHideCallback) =>
             ShowError(message, title, buttonText, afterHideCallback);
 
-        public async Task<bool> ShowMessage(string message, string title, string buttonConfirmText, string buttonCancelText, Action<bool> afterHideCallback)
-        {
-            await ShowError(message, title, buttonConfirmText, () => afterHideCallback?.Invoke(true));
-            return true;
-        }
+        // Nothing in the app asks a question with two buttons: the device's dialogs have one.
+        public Task<bool> ShowMessage(string message, string title, string buttonConfirmText, string buttonCancelText, Action<bool> afterHideCallback) =>
+            throw new NotSupportedException("a dialog with a cancel button");
 
         public Task ShowMessageBox(string message, string title) => ShowMessage(message, title);
     }
@@ -140,12 +138,6 @@ namespace GalaSoft.MvvmLight.Helpers
         public Func<int, T, View, View> GetTemplateDelegate { get; set; }
 
         public override int Count => list?.Count ?? 0;
-
-        public override T this[int position] => list[position];
-
-        public override Java.Lang.Object GetItem(int position) => null;
-
-        public override long GetItemId(int position) => position;
 
         public override View GetView(int position, View convertView, ViewGroup parent) =>
             GetTemplateDelegate?.Invoke(position, list[position], convertView);

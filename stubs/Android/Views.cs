@@ -26,7 +26,7 @@ namespace Android
 
 namespace Android.Views
 {
-    public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
+    public enum ViewStates { Visible = 0, Gone = 8 }
 
     public enum SurfaceOrientation { Rotation0 = 0, Rotation90 = 1, Rotation180 = 2, Rotation270 = 3 }
 
@@ -56,11 +56,9 @@ namespace Android.Views
 
     public class View : Java.Lang.Object
     {
-        public View(Context context) { Context = context; }
+        public View(Context context) { }
 
         public event EventHandler Click;
-
-        public Context Context { get; }
 
         public int Id { get; set; } = -1;
 
@@ -68,9 +66,7 @@ namespace Android.Views
 
         public Java.Lang.Object Tag { get; set; }
 
-        public int Width { get; set; }
-
-        public Android.Views.Animations.Animation Animation { get; private set; }
+        public int Width { get; }
 
         public bool PerformClick()
         {
@@ -86,7 +82,7 @@ namespace Android.Views
 
         public void SetPadding(int left, int top, int right, int bottom) { }
 
-        public void StartAnimation(Android.Views.Animations.Animation animation) => Animation = animation;
+        public void StartAnimation(Android.Views.Animations.Animation animation) { }
 
         public View FindViewById(int id) => Device.Walk(this).FirstOrDefault(v => v.Id == id);
 
@@ -99,13 +95,7 @@ namespace Android.Views
 
         // The text a list row shows: the texts and images under it.
         internal IEnumerable<string> Content() =>
-            Device.Walk(this).Where(v => v.Visibility != ViewStates.Gone && !(v is AdapterViewBase)).Select(v => v.Shows).Where(s => !string.IsNullOrEmpty(s));
-    }
-
-    // The base of the adapter views, so that a row's content leaves out nested lists.
-    public abstract class AdapterViewBase : ViewGroup
-    {
-        protected AdapterViewBase(Context context) : base(context) { }
+            Device.Walk(this).Where(v => v.Visibility != ViewStates.Gone && !(v is Android.Widget.AdapterView)).Select(v => v.Shows).Where(s => !string.IsNullOrEmpty(s));
     }
 
     public class ViewGroup : View
@@ -162,10 +152,7 @@ namespace Android.Views
 
 namespace Android.Views.Animations
 {
-    public class Animation : Java.Lang.Object
-    {
-        internal string Name { get; set; }
-    }
+    public class Animation : Java.Lang.Object { }
 
     public static class AnimationUtils
     {
@@ -174,7 +161,7 @@ namespace Android.Views.Animations
             var name = Device.ResourceName("Drawable", id);
             if (!File.Exists(Path.Combine(AppContext.BaseDirectory, "Resources", "drawable", name + ".xml")))
                 throw new FileNotFoundException("No animation resource " + name);
-            return new Animation { Name = name };
+            return new Animation();
         }
     }
 }
@@ -200,8 +187,6 @@ namespace Android.App
 
     public class Application : Context
     {
-        public Application() { }
-
         public Application(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) { }
 
         public static Context Context { get; internal set; }

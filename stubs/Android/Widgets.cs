@@ -19,7 +19,7 @@ namespace Android.Graphics
 
     public class SurfaceTexture : Java.Lang.Object { }
 
-    public enum ImageFormatType { Unknown = 0, Nv21 = 17 }
+    public enum ImageFormatType { Nv21 = 17 }
 
     public static class ImageFormat
     {
@@ -155,37 +155,26 @@ namespace Android.Widget
         internal void Attach()
         {
             Surface = new SurfaceTexture();
-            SurfaceTextureAvailable?.Invoke(this, new SurfaceTextureAvailableEventArgs(Surface, 1080, 1920));
+            SurfaceTextureAvailable?.Invoke(this, new SurfaceTextureAvailableEventArgs(Surface));
         }
 
         internal void Detach()
         {
-            var surface = Surface;
             Surface = null;
-            SurfaceTextureDestroyed?.Invoke(this, new SurfaceTextureDestroyedEventArgs(surface));
+            SurfaceTextureDestroyed?.Invoke(this, new SurfaceTextureDestroyedEventArgs());
         }
 
         internal override string Shows => Surface == null ? null : "camera preview";
 
         public class SurfaceTextureAvailableEventArgs : EventArgs
         {
-            public SurfaceTextureAvailableEventArgs(SurfaceTexture surface, int width, int height)
-            {
-                Surface = surface;
-                Width = width;
-                Height = height;
-            }
+            public SurfaceTextureAvailableEventArgs(SurfaceTexture surface) { Surface = surface; }
 
             public SurfaceTexture Surface { get; }
-            public int Width { get; }
-            public int Height { get; }
         }
 
         public class SurfaceTextureDestroyedEventArgs : EventArgs
         {
-            public SurfaceTextureDestroyedEventArgs(SurfaceTexture surface) { Surface = surface; }
-
-            public SurfaceTexture Surface { get; }
             public bool Handled { get; set; }
         }
     }
@@ -203,18 +192,13 @@ namespace Android.Widget
     public abstract class BaseAdapter : Java.Lang.Object, IListAdapter, ISpinnerAdapter
     {
         public abstract int Count { get; }
-        public abstract Java.Lang.Object GetItem(int position);
-        public abstract long GetItemId(int position);
         public abstract View GetView(int position, View convertView, ViewGroup parent);
         public virtual void NotifyDataSetChanged() { }
     }
 
-    public abstract class BaseAdapter<T> : BaseAdapter
-    {
-        public abstract T this[int position] { get; }
-    }
+    public abstract class BaseAdapter<T> : BaseAdapter { }
 
-    public class ArrayAdapter<T> : BaseAdapter<T>
+    public class ArrayAdapter<T> : BaseAdapter
     {
         readonly Context context;
         readonly int resource;
@@ -228,12 +212,6 @@ namespace Android.Widget
         }
 
         public override int Count => objects.Count;
-
-        public override T this[int position] => objects[position];
-
-        public override Java.Lang.Object GetItem(int position) => objects[position]?.ToString();
-
-        public override long GetItemId(int position) => position;
 
         public void SetDropDownViewResource(int resource) { }
 
@@ -263,7 +241,7 @@ namespace Android.Widget
         public abstract bool IsChildSelectable(int groupPosition, int childPosition);
     }
 
-    public abstract class AdapterView : AdapterViewBase
+    public abstract class AdapterView : ViewGroup
     {
         protected AdapterView(Context context) : base(context) { }
 
@@ -284,49 +262,29 @@ namespace Android.Widget
 
         internal override IEnumerable<View> Children => Headers;
 
-        public bool PerformItemClick(View view, int position, long id)
-        {
-            ItemClick?.Invoke(this, new ItemClickEventArgs(this, view, position, id));
-            return ItemClick != null;
-        }
+        internal void PerformItemClick(int position) => ItemClick?.Invoke(this, new ItemClickEventArgs(position));
 
-        internal void PerformLongClick(int position) =>
-            ItemLongClick?.Invoke(this, new ItemLongClickEventArgs(true, this, Row(position), position, position));
+        internal void PerformLongClick(int position) => ItemLongClick?.Invoke(this, new ItemLongClickEventArgs(position));
 
-        internal void RaiseSelected(int position) =>
-            ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, Row(position), position, position));
+        internal void RaiseSelected(int position) => ItemSelected?.Invoke(this, new ItemSelectedEventArgs(position));
 
         internal override string Shows => string.Concat(Enumerable.Range(0, RowCount).Select(i => "\n  [" + i + "] " + string.Join(" | ", Row(i).Content())));
 
         public class ItemClickEventArgs : EventArgs
         {
-            public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
-            {
-                Parent = parent;
-                View = view;
-                Position = position;
-                Id = id;
-            }
+            public ItemClickEventArgs(int position) { Position = position; }
 
-            public AdapterView Parent { get; }
-            public View View { get; }
             public int Position { get; }
-            public long Id { get; }
         }
 
         public class ItemLongClickEventArgs : ItemClickEventArgs
         {
-            public ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id) : base(parent, view, position, id)
-            {
-                Handled = handled;
-            }
-
-            public bool Handled { get; set; }
+            public ItemLongClickEventArgs(int position) : base(position) { }
         }
 
         public class ItemSelectedEventArgs : ItemClickEventArgs
         {
-            public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id) : base(parent, view, position, id) { }
+            public ItemSelectedEventArgs(int position) : base(position) { }
         }
     }
 
@@ -391,7 +349,7 @@ namespace Android.Widget
 
         internal void PerformGroupClick(int groupPosition)
         {
-            var args = new GroupClickEventArgs(this, null, groupPosition, groupPosition);
+            var args = new GroupClickEventArgs(groupPosition);
             GroupClick?.Invoke(this, args);
             if (GroupClick == null || !args.Handled)
             {
@@ -401,7 +359,7 @@ namespace Android.Widget
         }
 
         internal void PerformChildClick(int groupPosition, int childPosition) =>
-            ChildClick?.Invoke(this, new ChildClickEventArgs(this, null, groupPosition, childPosition, childPosition));
+            ChildClick?.Invoke(this, new ChildClickEventArgs(groupPosition, childPosition));
 
         internal override string Shows
         {
@@ -421,38 +379,23 @@ namespace Android.Widget
 
         public class GroupClickEventArgs : EventArgs
         {
-            public GroupClickEventArgs(ExpandableListView parent, View clickedView, int groupPosition, long id)
-            {
-                Parent = parent;
-                ClickedView = clickedView;
-                GroupPosition = groupPosition;
-                Id = id;
-            }
+            public GroupClickEventArgs(int groupPosition) { GroupPosition = groupPosition; }
 
             public bool Handled { get; set; } = true;
-            public ExpandableListView Parent { get; }
-            public View ClickedView { get; }
             public int GroupPosition { get; }
-            public long Id { get; }
         }
 
         public class ChildClickEventArgs : EventArgs
         {
-            public ChildClickEventArgs(ExpandableListView parent, View clickedView, int groupPosition, int childPosition, long id)
+            public ChildClickEventArgs(int groupPosition, int childPosition)
             {
-                Parent = parent;
-                ClickedView = clickedView;
                 GroupPosition = groupPosition;
                 ChildPosition = childPosition;
-                Id = id;
             }
 
             public bool Handled { get; set; } = true;
-            public ExpandableListView Parent { get; }
-            public View ClickedView { get; }
             public int GroupPosition { get; }
             public int ChildPosition { get; }
-            public long Id { get; }
         }
     }
 }
