@@ -1,11 +1,9 @@
 using System.ComponentModel;
 using Android.App;
 using Android.OS;
-using Android.Views;
 using Android.Widget;
 using Android.Content.PM;
 using BELRAVIO.Droid.Helpers;
-using BELRAVIO.PCL.Items;
 using BELRAVIO.PCL.ViewModel;
 using GalaSoft.MvvmLight.Helpers;
 
@@ -46,7 +44,7 @@ namespace BELRAVIO.Droid.Activities
         {
             if (e.PropertyName == nameof(this.VM.Families))
             {
-                familiesList.Adapter = this.VM.Families.GetAdapter(GetViewForFamily);
+                familiesList.Adapter = this.VM.Families.GetAdapter((position, family, convertView) => GetListRow(family.IsHeader, family.Label));
             }
         }
 
@@ -57,14 +55,6 @@ namespace BELRAVIO.Droid.Activities
             {
                 this.VM.ShowFamilyCommand.Execute(e.Position);
             }
-        }
-
-        View GetViewForFamily(int position, FamilyItem family, View convertView)
-        {
-            View view = this.LayoutInflater.Inflate(family.IsHeader ? Resource.Layout.ListHeaderItem : Resource.Layout.ListItem, null);
-
-            ((TextView)view.FindViewById(Resource.Id.itemLabel)).Text = family.Label;
-            return view;
         }
 
         protected override void FinishedInitializing()

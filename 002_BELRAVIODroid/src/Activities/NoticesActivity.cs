@@ -1,6 +1,5 @@
 using Android.App;
 using Android.OS;
-using Android.Views;
 using Android.Widget;
 using Android.Content.PM;
 using AndroidHUD;
@@ -29,7 +28,7 @@ namespace BELRAVIO.Droid.Activities
             ActionBar.Title = GetString(Resource.String.notices_title);
 
             this.VM.Args = GlobalNavigation.GetAndRemoveParameter<NoticeNavigationArg>(Intent);
-            noticesList.Adapter = this.VM.Notices.GetAdapter(GetViewForNotice);
+            noticesList.Adapter = this.VM.Notices.GetAdapter((position, notice, convertView) => GetListRow(notice.IsHeader, notice.Label));
         }
 
         protected override void OnDestroy()
@@ -69,14 +68,6 @@ namespace BELRAVIO.Droid.Activities
             {
                 this.VM.ShowNoticeCommand.Execute(path);
             }
-        }
-
-        View GetViewForNotice(int position, NoticeItem notice, View convertView)
-        {
-            View view = this.LayoutInflater.Inflate(notice.IsHeader ? Resource.Layout.ListHeaderItem : Resource.Layout.ListItem, null);
-
-            ((TextView)view.FindViewById(Resource.Id.itemLabel)).Text = notice.Label;
-            return view;
         }
 
         protected override void FinishedInitializing()

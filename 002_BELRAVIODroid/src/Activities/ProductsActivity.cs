@@ -1,10 +1,8 @@
 using Android.App;
 using Android.OS;
-using Android.Views;
 using Android.Widget;
 using Android.Content.PM;
 using BELRAVIO.Droid.Helpers;
-using BELRAVIO.PCL.Items;
 using BELRAVIO.PCL.Models;
 using BELRAVIO.PCL.ViewModel;
 using GalaSoft.MvvmLight.Helpers;
@@ -33,7 +31,7 @@ namespace BELRAVIO.Droid.Activities
             this.VM.GetData(product);
 
             registration.Text = this.VM.Registration;
-            productsList.Adapter = this.VM.Products.GetAdapter(GetViewForProduct);
+            productsList.Adapter = this.VM.Products.GetAdapter((position, product, convertView) => GetListRow(product.IsHeader, product.Label));
         }
 
         protected override void OnDestroy()
@@ -50,14 +48,6 @@ namespace BELRAVIO.Droid.Activities
             {
                 App.Locator.Main.ShowRefCommand.Execute(this.VM.Products[e.Position].Code);
             }
-        }
-
-        View GetViewForProduct(int position, ProductItem product, View convertView)
-        {
-            View view = this.LayoutInflater.Inflate(product.IsHeader ? Resource.Layout.ListHeaderItem : Resource.Layout.ListItem, null);
-
-            ((TextView)view.FindViewById(Resource.Id.itemLabel)).Text = product.Label;
-            return view;
         }
 
         protected override void FinishedInitializing()

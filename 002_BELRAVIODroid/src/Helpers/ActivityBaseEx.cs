@@ -10,5 +10,13 @@ namespace BELRAVIO.Droid.Helpers
         public IDialogService Dialog => ServiceLocator.Current.GetInstance<IDialogService>();
 
         protected abstract void FinishedInitializing();
+
+        // A row of a list of headers and items: the layout that fits it, showing its label.
+        protected Android.Views.View GetListRow(bool isHeader, string label)
+        {
+            var view = LayoutInflater.Inflate(isHeader ? Resource.Layout.ListHeaderItem : Resource.Layout.ListItem, null);
+            ((Android.Widget.TextView)view.FindViewById(Resource.Id.itemLabel)).Text = label;
+            return view;
+        }
     }
 }
