@@ -140,6 +140,28 @@ namespace BELRAVIO.Tests
         }
 
         [Fact]
+        public void ServerOutOfReachLeavesTheAppRunning()
+        {
+            using var own = new ApiServer();
+            using var device = new DeviceConsole(own);
+            Open(device, "CA1234");
+            own.Dispose();
+            var screen = device.Do("tap RAbutton");
+            Assert.StartsWith("=== DetailActivity", screen);
+            Assert.Contains("toast: Vérifiez votre connexion internet.", screen);
+            device.Do("back");
+            device.Do("type plateField AB-123-CD");
+            screen = device.Do("tap plateButton");
+            Assert.StartsWith("=== FamiliesActivity", screen);
+            Assert.DoesNotContain("crash:", screen);
+
+            using var started = new DeviceConsole(own);
+            screen = Open(started, "CA1234");
+            Assert.Contains("toast: Référence inconnue", screen);
+            Assert.DoesNotContain("crash:", screen);
+        }
+
+        [Fact]
         public void FavoriteIsSavedListedOpenedOfflineAndDeleted()
         {
             using var device = new DeviceConsole(server);

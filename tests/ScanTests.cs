@@ -11,10 +11,12 @@ namespace BELRAVIO.Tests
 
         public ScanTests(ApiServer server) { this.server = server; }
 
-        [Fact]
-        public void ReferenceOnAPictureOpensItsDetail()
+        [Theory]
+        [InlineData("")]
+        [InlineData("--basic-camera")]
+        public void ReferenceOnAPictureOpensItsDetail(string arguments)
         {
-            using var device = new DeviceConsole(server);
+            using var device = new DeviceConsole(server, arguments);
             device.Do("camera " + Path.Combine(Paths.Repo, "tests", "data", "CA1234.pgm"));
             var screen = device.Do("tap scanButton");
             Assert.StartsWith("=== ScanActivity", screen);

@@ -14,6 +14,7 @@ using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Views;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Bson;
+using Plugin.Connectivity;
 using Xunit;
 
 namespace BELRAVIO.Tests
@@ -130,6 +131,25 @@ namespace BELRAVIO.Tests
             Assert.True(saved.IsFavorite);
             Assert.Equal("copie locale", saved.Reference.Product.Description);
             Assert.Equal(string.Empty, saved.Reference.CategoryList.Single().FeatureList.Single().Value);
+            await db.DeleteFavoriteReference("KT100");
+            locator.Favorites.FavoriteReferences.Clear();
+        }
+
+        [Fact]
+        public async Task OfflineStartReadsTheSavedListRedirectionsAndFavorites()
+        {
+            await db.UpdateorAddFavoriteReference(new Favorite { Code = "KT100", FavRef = Bson(Saved("KT100", "copie locale")), Updated = DateTime.MaxValue });
+            var main = locator.Main;
+            main.ReferenceList = null;
+            main.Redirections = null;
+            var connectivity = (ConnectivityImplementation)CrossConnectivity.Current;
+            connectivity.IsConnected = false;
+            try { await main.UpdateData("fr"); }
+            finally { connectivity.IsConnected = true; }
+
+            Assert.Contains("CA1234", main.ReferenceList);
+            Assert.Equal("CA1234", main.Redirections.Single(x => x.Other_Code == "XY-998").Code);
+            Assert.Equal("copie locale", locator.Favorites.FavoriteReferences.Single().Product.Description);
             await db.DeleteFavoriteReference("KT100");
             locator.Favorites.FavoriteReferences.Clear();
         }

@@ -29,7 +29,7 @@ namespace BELRAVIO.Droid
 
 	public DetailViewModel Vm { get; set; }
 
-        protected override void OnCreate(Bundle bundle)
+        protected override async void OnCreate(Bundle bundle)
         {
 	    base.OnCreate(bundle);
 			SetContentView(Resource.Layout.ARView);
@@ -58,58 +58,77 @@ namespace BELRAVIO.Droid
 
             if (model.StartsWith("http://"))
             {
-
-				Directory.CreateDirectory(Path.Combine(sdcarddir, "temp"));
-
-
-				WebClient client = new WebClient();
-				Uri uriMarker = new Uri(marker);
-				// DownloadData returns the whole response body as a byte array before the next
-				// line runs.
-				var bytesMarker = client.DownloadData(uriMarker);
-
-				var localPathMarker = "RA/" + reference + "/assets/marker.wtc";
-				var fullpathMarker = Path.Combine(sdcarddir, localPathMarker);
-				if (File.Exists(fullpathMarker))
-				{
-					File.Delete(fullpathMarker);
-				}
-				File.WriteAllBytes(fullpathMarker, bytesMarker);
-
-				if (File.Exists(Path.Combine(sdcarddir,"RA/" + reference + "/assets/model.wt3"))  )
-				{
-					File.Delete(Path.Combine(sdcarddir,"RA/" + reference + "/assets/model.wt3"));
-				}
-                
-                if (!File.Exists(Path.Combine(sdcarddir, reference + "/RA/assets/model.wt3")))
+                try
                 {
-					WebClient client2 = new WebClient();
-					Uri uriModel = new Uri(model);
-					var bytesModel = client2.DownloadData(uriModel);
 
-					var localPathModel = "RA/" + reference + "/assets/model.wt3";
-					var fullpathModel = Path.Combine(sdcarddir, localPathModel);
-					if (File.Exists(fullpathModel))
+					Directory.CreateDirectory(Path.Combine(sdcarddir, "temp"));
+
+
+					WebClient client = new WebClient();
+					Uri uriMarker = new Uri(marker);
+					// The downloads run off the UI thread; each gives the whole response body as a
+					// byte array.
+					var bytesMarker = await client.DownloadDataTaskAsync(uriMarker);
+
+					var localPathMarker = "RA/" + reference + "/assets/marker.wtc";
+					var fullpathMarker = Path.Combine(sdcarddir, localPathMarker);
+					if (File.Exists(fullpathMarker))
 					{
-						File.Delete(fullpathModel);
+						File.Delete(fullpathMarker);
 					}
-					File.WriteAllBytes(fullpathModel, bytesModel);
+					File.WriteAllBytes(fullpathMarker, bytesMarker);
 
-					// File.Copy without overwrite throws when the target exists, so the shared
-					// copies are deleted before copying.
-					if (File.Exists(Path.Combine(sdcarddir, sampleDirectory + "/assets/model.wt3")))
+					if (File.Exists(Path.Combine(sdcarddir,"RA/" + reference + "/assets/model.wt3"))  )
+					{
+						File.Delete(Path.Combine(sdcarddir,"RA/" + reference + "/assets/model.wt3"));
+					}
+                
+                    if (!File.Exists(Path.Combine(sdcarddir, reference + "/RA/assets/model.wt3")))
                     {
-						File.Delete(Path.Combine(sdcarddir, sampleDirectory + "/assets/model.wt3"));
-                    }
-                    if (File.Exists(Path.Combine(sdcarddir, sampleDirectory + "/assets/marker.wtc")))
-                    {
-						File.Delete(Path.Combine(sdcarddir, sampleDirectory + "/assets/marker.wtc"));
-                    }
+						WebClient client2 = new WebClient();
+						Uri uriModel = new Uri(model);
+						var bytesModel = await client2.DownloadDataTaskAsync(uriModel);
 
-					File.Copy(Path.Combine(sdcarddir, sampleDirectory + "/"+reference+"/assets/model.wt3"), Path.Combine(sdcarddir, sampleDirectory + "/assets/model.wt3"));
-					File.Copy(Path.Combine(sdcarddir, sampleDirectory + "/"+reference+ "/assets/marker.wtc"), Path.Combine(sdcarddir, sampleDirectory + "/assets/marker.wtc"));
+						var localPathModel = "RA/" + reference + "/assets/model.wt3";
+						var fullpathModel = Path.Combine(sdcarddir, localPathModel);
+						if (File.Exists(fullpathModel))
+						{
+							File.Delete(fullpathModel);
+						}
+						File.WriteAllBytes(fullpathModel, bytesModel);
 
-                    this.launchRA();
+						// File.Copy without overwrite throws when the target exists, so the shared
+						// copies are deleted before copying.
+						if (File.Exists(Path.Combine(sdcarddir, sampleDirectory + "/assets/model.wt3")))
+                        {
+							File.Delete(Path.Combine(sdcarddir, sampleDirectory + "/assets/model.wt3"));
+                        }
+                        if (File.Exists(Path.Combine(sdcarddir, sampleDirectory + "/assets/marker.wtc")))
+                        {
+							File.Delete(Path.Combine(sdcarddir, sampleDirectory + "/assets/marker.wtc"));
+                        }
+
+						File.Copy(Path.Combine(sdcarddir, sampleDirectory + "/"+reference+"/assets/model.wt3"), Path.Combine(sdcarddir, sampleDirectory + "/assets/model.wt3"));
+						File.Copy(Path.Combine(sdcarddir, sampleDirectory + "/"+reference+ "/assets/marker.wtc"), Path.Combine(sdcarddir, sampleDirectory + "/assets/marker.wtc"));
+
+                        if (IsFinishing)
+                        {
+                            return;
+                        }
+                        this.launchRA();
+                        // The downloads end after OnPostCreate and OnResume: the view catches up here.
+                        if (architectView != null)
+                        {
+                            architectView.OnPostCreate();
+                            architectView.Load(SAMPLE_WORLD_URL);
+                            architectView.OnResume();
+                        }
+                    }
+                }
+                catch (WebException)
+                {
+                    Toast.MakeText(this, GetString(Resource.String.msg_error_scan_reference_connection).Trim(), ToastLength.Long).Show();
+                    Finish();
                 }
             }
             else

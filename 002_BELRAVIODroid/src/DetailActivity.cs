@@ -320,7 +320,7 @@ namespace BELRAVIO.Droid
 			var view = LayoutInflater.Inflate(Resource.Layout.DetailImageItem, null);
 			var img = view.FindViewById<ImageView>(Resource.Id.detail_image);
 
-			if (resId == Resource.Drawable.Rouleau)
+			if (resId != 0)
 			{
 				var name = view.FindViewById<TextView>(Resource.Id.Name);
 

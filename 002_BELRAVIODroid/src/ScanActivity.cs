@@ -64,7 +64,8 @@ namespace BELRAVIO.Droid
 		Bitmap bmp;
 		/// <summary>
 		/// One Tesseract engine serves every decode. The single-task gate in
-		/// HandleOnPreviewFrameReady keeps it to one frame at a time, and OnDestroy ends it.
+		/// HandleOnPreviewFrameReady keeps it to one frame at a time, and OnDestroy ends it after
+		/// the last decode.
 		/// </summary>
 		Com.Googlecode.Tesseract.Android.TessBaseAPI tessApi;
 		/// <summary>
@@ -106,9 +107,11 @@ namespace BELRAVIO.Droid
 			tessApi = new Com.Googlecode.Tesseract.Android.TessBaseAPI();
 
 			// Init looks for tessdata/eng.traineddata under the given path, which is where
-			// SplashActivity copies the file. If Init fails, a dialog leads back to the home page.
+			// SplashActivity copies the file. If Init fails, no frame is decoded and a dialog leads
+			// back to the home page.
 			if (!tessApi.Init(FileSystem.Current.LocalStorage.Path, "eng", 0))
 			{
+				finish = true;
 				Dialog.ShowError(Resources.GetString(Resource.String.msg_error_scan), Resources.GetString(Resource.String.error), Resources.GetString(Resource.String.retour_home_page), () =>
 					{
 						GlobalNavigation.NavigateTo("HomePage");
@@ -140,12 +143,13 @@ namespace BELRAVIO.Droid
 		}
 
 		/// <summary>
-		/// Frees the native Tesseract engine and clears the injected views.
+		/// Frees the native Tesseract engine once the decode under way, if any, is over, and clears
+		/// the injected views.
 		/// </summary>
 		protected override void OnDestroy()
 		{
 			base.OnDestroy();
-			tessApi.End();
+			(processingTask ?? Task.CompletedTask).ContinueWith(task => tessApi.End());
 			Cheeseknife.Reset(this);
 		}
 
@@ -163,9 +167,9 @@ namespace BELRAVIO.Droid
 
 		/// <summary>
 		/// The camera calls this for each filled callback buffer. The native memory is wrapped
-		/// without a copy, handed on, then returned with AddCallbackBuffer so the camera can fill
-		/// it again. Without that return, the five queued buffers would run out and the camera
-		/// would drop every later frame.
+		/// without a copy, handed on (a decode takes its own copy of the frame), then returned with
+		/// AddCallbackBuffer so the camera can fill it again. Without that return, the five queued
+		/// buffers would run out and the camera would drop every later frame.
 		/// </summary>
 		public void OnPreviewFrame(nint data, Camera camera)
 		{
@@ -224,12 +228,15 @@ namespace BELRAVIO.Droid
 			}
 			else
 			{
-				// DecodeFrame is an expensive call which may take a while. Run it on a background thread.
+				// DecodeFrame is an expensive call which may take a while. Run it on a background thread,
+				// on a copy of the frame: the buffer goes back to the camera once this returns.
+				byte[] data = new byte[fastArray.Count];
+				fastArray.CopyTo(data, 0);
 				processingTask = Task.Run(() =>
 										  {
 											  try
 											  {
-												  DecodeFrame(fastArray);
+												  DecodeFrame(data);
 											  }
 											  catch (System.Exception e)
 											  {
@@ -246,14 +253,12 @@ namespace BELRAVIO.Droid
 		}
 
 		/// <summary>
-		/// Runs on a worker task. It copies the frame, converts its luminance bytes to gray pixels,
-		/// rotates the image when degrees is nonzero, binarises it with threshold 100, then OCRs
-		/// one horizontal band. The bitmaps and the Pix are recycled before a match is acted on.
+		/// Runs on a worker task, on a copy of the frame. It converts its luminance bytes to gray
+		/// pixels, rotates the image when degrees is nonzero, binarises it with threshold 100, then
+		/// OCRs one horizontal band. The bitmaps and the Pix are recycled before a match is acted on.
 		/// </summary>
-		void DecodeFrame(ApxLabs.FastAndroidCamera.FastJavaByteArray buffer)
+		void DecodeFrame(byte[] data)
 		{
-			byte[] data = new byte[buffer.Count];
-			buffer.CopyTo(data, 0);
 			// Sized to the whole buffer, but ApplyGrayScale fills only the first width×height
 			// entries, and those are all that CreateBitmap reads.
 			int[] pixels = new int[data.Length];
@@ -470,6 +475,7 @@ namespace BELRAVIO.Droid
 						 	 {
 						 		 GlobalNavigation.NavigateTo("HomePage");
 						 	 });
+						 	 return;
 						 }
 						 else
 						 {
@@ -487,7 +493,10 @@ namespace BELRAVIO.Droid
 						 
 						 try 
 						 {
-							 parameters.FocusMode = "continuous-video";
+							 if (parameters.SupportedFocusModes.Contains("continuous-video"))
+							 {
+								 parameters.FocusMode = "continuous-video";
+							 }
 
 							 Camera.Size optimalSize;
 							 // PreferredPreviewSizeForVideo is null on devices that report no
@@ -508,7 +517,10 @@ namespace BELRAVIO.Droid
 							 {
 								 parameters.Zoom = 30;
 							 }
-							 parameters.FlashMode = "torch";
+							 if (parameters.SupportedFlashModes?.Contains("torch") == true)
+							 {
+								 parameters.FlashMode = "torch";
+							 }
 							 camera.SetParameters(parameters);
 						 }
 						 catch(System.Exception ex)

@@ -37,8 +37,8 @@ namespace BELRAVIO.Droid
 			{
 				IFile file = await folder.CreateFileAsync("eng.traineddata", PCLStorage.CreationCollisionOption.OpenIfExists);
 				using (Stream sr = Assets.Open("eng.traineddata"))
+				using (Stream sw = await file.OpenAsync(PCLStorage.FileAccess.ReadAndWrite))
 				{
-					Stream sw = await file.OpenAsync(PCLStorage.FileAccess.ReadAndWrite);
 					await sr.CopyToAsync(sw);
 				}
 			}

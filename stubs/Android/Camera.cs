@@ -3,7 +3,8 @@
  * The back camera, mounted at 90 degrees, sees the picture that the console points it at (a
  * portrait scene, so its frames are turned a quarter to the left) and delivers about ten frames a
  * second as NV21 (the grey levels as luminance, then a neutral chroma plane) into the buffers
- * queued with AddCallbackBuffer, on the main thread. No picture gives blank frames.
+ * queued with AddCallbackBuffer, on the main thread. No picture gives blank frames. A basic camera
+ * has neither flash nor continuous focus, and SetParameters refuses a mode it lacks.
  */
 using System;
 using System.Collections.Concurrent;
@@ -60,6 +61,8 @@ namespace Android.Hardware
             public int Zoom { get; set; }
             public bool IsZoomSupported => true;
             public Size PreferredPreviewSizeForVideo => null;
+            public IList<string> SupportedFocusModes => Device.BasicCamera ? new[] { "fixed" } : new[] { "auto", "continuous-video" };
+            public IList<string> SupportedFlashModes => Device.BasicCamera ? null : new[] { "off", "torch" };
             public IList<Size> SupportedPreviewSizes { get; internal set; }
             public Size PreviewSize { get; private set; }
             public ImageFormatType PreviewFormat => ImageFormatType.Nv21;
@@ -83,7 +86,12 @@ namespace Android.Hardware
 
         public Parameters GetParameters() => parameters;
 
-        public void SetParameters(Parameters parameters) { }
+        public void SetParameters(Parameters parameters)
+        {
+            if ((parameters.FocusMode != null && !parameters.SupportedFocusModes.Contains(parameters.FocusMode))
+                || (parameters.FlashMode != null && parameters.SupportedFlashModes?.Contains(parameters.FlashMode) != true))
+                throw new Exception("setParameters failed");
+        }
 
         public void SetPreviewTexture(SurfaceTexture surface) { }
 

@@ -34,6 +34,9 @@ namespace Android.Host
 
         public static int CameraCount { get; set; } = 1;
 
+        // A back camera with neither flash nor continuous focus.
+        public static bool BasicCamera { get; set; }
+
         // The picture the back camera points at: grey levels, row by row.
         public static byte[] CameraPicture { get; set; }
         public static int CameraPictureWidth { get; set; }

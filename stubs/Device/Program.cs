@@ -2,9 +2,10 @@
  * The device console of the Android stand-in: it boots the app as Android does (the Application
  * class, then the MainLauncher activity), then reads one command a line from standard input and
  * prints the screen once the main thread is idle.
- *   dotnet stubs/Device/bin/Debug/net10.0/Device.dll [--data DIR] [--lang LANG] [--no-camera]
+ *   dotnet stubs/Device/bin/Debug/net10.0/Device.dll [--data DIR] [--lang LANG] [--no-camera] [--basic-camera]
  * --data is the app's private folder (default: ./device-data); --lang the device language
- * (default: the process culture, "fr" when it has none); --no-camera a device without camera.
+ * (default: the process culture, "fr" when it has none); --no-camera a device without camera;
+ * --basic-camera a back camera with neither flash nor continuous focus.
  */
 using System;
 using System.Globalization;
@@ -23,8 +24,9 @@ for (var i = 0; i < args.Length; i++)
         case "--data": data = Path.GetFullPath(args[++i]); break;
         case "--lang": lang = args[++i]; break;
         case "--no-camera": Device.CameraCount = 0; break;
+        case "--basic-camera": Device.BasicCamera = true; break;
         default:
-            Console.Error.WriteLine("usage: Device [--data DIR] [--lang LANG] [--no-camera]");
+            Console.Error.WriteLine("usage: Device [--data DIR] [--lang LANG] [--no-camera] [--basic-camera]");
             return 2;
     }
 }

@@ -53,7 +53,7 @@ namespace BELRAVIO.PCL.DataAccess
         public async Task<int> DeleteFavoriteReference(string code)
         {
             Favorite favRefToDelete = await db.Table<Favorite>().Where(t => t.Code.Equals(code)).FirstOrDefaultAsync();
-            return await db.DeleteAsync(favRefToDelete);
+            return favRefToDelete == null ? 0 : await db.DeleteAsync(favRefToDelete);
         }
 
         #endregion

@@ -86,7 +86,7 @@ namespace BELRAVIO.PCL.ViewModel
             }
             catch (Exception exception)
             {
-                throw exception;
+                AsyncErrorHandler.HandleException(exception);
             }
         }));
     }

@@ -136,6 +136,21 @@ namespace BELRAVIO.PCL.ViewModel
                         }
                     }
                 }
+                else
+                {
+                    // Offline: the reference list, redirections and favourites saved on the device
+                    ReferenceList = (await db.GetReferenceList()).Select(x => x.Code).ToList();
+                    Redirections = await db.GetRedirections();
+                    favVm.FavoriteReferences.Clear();
+                    foreach (var item in await db.GetFavoriteReference())
+                    {
+                        using (var ms = new MemoryStream(item.FavRef))
+                        using (var reader = new BsonReader(ms))
+                        {
+                            favVm.FavoriteReferences.Add(new JsonSerializer().Deserialize<Reference>(reader));
+                        }
+                    }
+                }
             }
             catch (Exception e)
             {
@@ -182,7 +197,7 @@ namespace BELRAVIO.PCL.ViewModel
                     {
                         AsyncErrorHandler.HandleException(e);
                     }
-                }, code => ReferenceList.FirstOrDefault(x => x == code) != null));
+                }, code => ReferenceList?.FirstOrDefault(x => x == code) != null));
 
         public RelayCommand<string> SearchByRegistrationCommand => searchByRegistrationCommand ?? (searchByRegistrationCommand = new RelayCommand<string>(id =>
         {
