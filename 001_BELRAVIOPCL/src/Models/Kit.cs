@@ -23,7 +23,7 @@ namespace BELRAVIO.PCL.Models
             }
         }
 
-        public const string QtyPropertyName = "Quantity";
+        public const string QuantityPropertyName = "Quantity";
         int _quantity = 0;
         /// <summary>
         /// Sets and gets the Quantity property.
@@ -38,11 +38,11 @@ namespace BELRAVIO.PCL.Models
 
             set
             {
-                Set(ref _quantity, value, QtyPropertyName);
+                Set(ref _quantity, value, QuantityPropertyName);
             }
         }
 
-        public const string GNPropertyName = "GenericName";
+        public const string GenericNamePropertyName = "GenericName";
         string _genericName = null;
         /// <summary>
         /// Sets and gets the GenericName property.
@@ -57,11 +57,11 @@ namespace BELRAVIO.PCL.Models
 
             set
             {
-                Set(ref _genericName, value, GNPropertyName);
+                Set(ref _genericName, value, GenericNamePropertyName);
             }
         }
 
-        public const string SAPropertyName = "SoldAlone";
+        public const string SoldAlonePropertyName = "SoldAlone";
         bool _soldAlone = false;
         /// <summary>
         /// Sets and gets the SoldAlone property.
@@ -76,7 +76,7 @@ namespace BELRAVIO.PCL.Models
 
             set
             {
-                Set(ref _soldAlone, value, SAPropertyName);
+                Set(ref _soldAlone, value, SoldAlonePropertyName);
             }
         }
     }

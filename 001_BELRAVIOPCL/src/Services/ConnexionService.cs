@@ -11,7 +11,7 @@ namespace BELRAVIO.PCL.Services
         {
             if(_connection == null && _connectionSync == null)
             {
-                var filepath = storageService.GetPathForFileAsync("belravio.sqlite");
+                var filepath = storageService.GetPathForFile("belravio.sqlite");
                 _connection = new SQLiteAsyncConnection(filepath);
                 _connectionSync = new SQLiteConnection(filepath);
             }

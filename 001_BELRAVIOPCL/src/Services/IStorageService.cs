@@ -2,6 +2,6 @@ namespace BELRAVIO.PCL.Services
 {
     public interface IStorageService
     {
-        string GetPathForFileAsync(string file);
+        string GetPathForFile(string file);
     }
 }

@@ -139,13 +139,12 @@ namespace BELRAVIO.PCL.ViewModel
                 localPath = await FileHelper.DownloadFile(url, "pdf");
             }
 
-            nav.NavigateTo("PdfPage", localPath);
+            nav.NavigateTo(ViewModelLocator.PdfPageKey, localPath);
         }));
 
         public RelayCommand ShowVehiclePickCommand => showVehiclePickCommand ?? (showVehiclePickCommand = new RelayCommand(() =>
         {
-            var lang = CrossSettings.Current.GetValueOrDefault("lang", "fr");
-            nav.NavigateTo("VehiclePage", Reference);
+            nav.NavigateTo(ViewModelLocator.VehiclePageKey, Reference);
         }));
     }
 }

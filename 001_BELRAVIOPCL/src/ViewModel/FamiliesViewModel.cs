@@ -45,44 +45,35 @@ namespace BELRAVIO.PCL.ViewModel
             var productToSend = familiesData.SelectMany(x => x.Products).First(x => x.ProductCode == product.Code);
             productToSend.Registration = registration;
 
-            nav.NavigateTo("ProductsPage", productToSend);
+            nav.NavigateTo(ViewModelLocator.ProductsPageKey, productToSend);
         }));
 
         public RelayCommand<string> GetDataCommand => getDataCommand ?? (getDataCommand = new RelayCommand<string>(async id =>
         {
             try
             {
+                registration = id;
 
-                try
+                //Get families
+                var lang = CrossSettings.Current.GetValueOrDefault(Constants.Lang, "fr");
+                var codeType = id.Length == 17 ? Constants.VIN : Constants.Registration;
+
+                familiesData = await restApi.GetReferencesFromRegistrationOrVIN(lang, codeType, id);
+
+                AnalyticsApi.LogEvent(Constants.FlurryFNASearchRegistration);
+
+                var familiesTemp = new List<FamilyItem>();
+
+                foreach (var family in familiesData)
                 {
-                    registration = id;
-
-                    //Get families
-                    var name = "lang";
-                    var lang = CrossSettings.Current.GetValueOrDefault(name, "fr");
-                    var codeType = id.Length == 17 ? "vin" : "immat";
-
-                    familiesData = await restApi.GetReferencesFromRegistrationOrVIN(lang, codeType, id);
-
-                    AnalyticsApi.LogEvent("FNA_Search_Registration");
-
-                    var familiesTemp = new List<FamilyItem>();
-
-                    foreach (var family in familiesData)
+                    familiesTemp.Add(new FamilyItem { Code = family.FamilyCode, Label = family.FamilyDesc, IsHeader = true });
+                    foreach (var familyProduct in family.Products)
                     {
-                        familiesTemp.Add(new FamilyItem { Code = family.FamilyCode, Label = family.FamilyDesc, IsHeader = true });
-                        foreach (var familyProduct in family.Products)
-                        {
-                            familiesTemp.Add(new FamilyItem { Code = familyProduct.ProductCode, Label = familyProduct.ProductDesc });
-                        }
+                        familiesTemp.Add(new FamilyItem { Code = familyProduct.ProductCode, Label = familyProduct.ProductDesc });
                     }
-                    
-                    Families = new List<FamilyItem>(familiesTemp);
                 }
-                catch (Exception e)
-                {
-                    throw e;
-                }
+                
+                Families = new List<FamilyItem>(familiesTemp);
             }
             catch (Exception exception)
             {

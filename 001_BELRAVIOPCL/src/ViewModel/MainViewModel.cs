@@ -58,7 +58,7 @@ namespace BELRAVIO.PCL.ViewModel
         {
             try
             {
-                CrossSettings.Current.AddOrUpdateValue("lang", language);
+                CrossSettings.Current.AddOrUpdateValue(Constants.Lang, language);
                 lang = language;
                 if (CrossConnectivity.Current.IsConnected)
                 {
@@ -129,9 +129,9 @@ namespace BELRAVIO.PCL.ViewModel
                         }
 
                         using (var ms = new MemoryStream(item.FavRef))
-                        using (var reader2 = new BsonReader(ms))
+                        using (var reader = new BsonReader(ms))
                         {
-                            var reference = serializer.Deserialize<Reference>(reader2);
+                            var reference = serializer.Deserialize<Reference>(reader);
                             favVm.FavoriteReferences.Add(reference);
                         }
                     }
@@ -189,7 +189,7 @@ namespace BELRAVIO.PCL.ViewModel
                         vm.RefRedirection = this.Redirection;
                         vm.Reference = reference;
 
-                        this.navService.NavigateTo("DetailsPage", vm);
+                        this.navService.NavigateTo(ViewModelLocator.DetailsPageKey, vm);
 
                         this.Redirection = string.Empty;
                     }
@@ -201,17 +201,17 @@ namespace BELRAVIO.PCL.ViewModel
 
         public RelayCommand<string> SearchByRegistrationCommand => searchByRegistrationCommand ?? (searchByRegistrationCommand = new RelayCommand<string>(id =>
         {
-            navService.NavigateTo("FamiliesPage", id);
+            navService.NavigateTo(ViewModelLocator.FamiliesPageKey, id);
         }));
 
         public RelayCommand ScanCommand => scanCommand ?? (scanCommand = new RelayCommand(() =>
         {
-            navService.NavigateTo("ScanPage");
+            navService.NavigateTo(ViewModelLocator.ScanPageKey);
         }));
 
         public RelayCommand FavCommand => favCommand ?? (favCommand = new RelayCommand(() =>
         {
-            navService.NavigateTo("FavoritesPage");
+            navService.NavigateTo(ViewModelLocator.FavoritesPageKey);
         }));
     }
 }

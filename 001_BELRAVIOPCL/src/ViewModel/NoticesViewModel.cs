@@ -55,13 +55,12 @@ namespace BELRAVIO.PCL.ViewModel
 
                 var base64 = await this.restApi.GetManual(Args.Lang, Args.KType, manualId);
 
-                AnalyticsApi.LogEvent("Tecdoc_Consult_Pdf");
+                AnalyticsApi.LogEvent(Constants.FlurryTecdocConsultPdf);
 
-                var tmp = await FileHelper.SaveToFile(Convert.FromBase64String(base64), "pdf", name);
-                return tmp;
+                return await FileHelper.SaveToFile(Convert.FromBase64String(base64), "pdf", name);
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return string.Empty;
             }
@@ -71,7 +70,7 @@ namespace BELRAVIO.PCL.ViewModel
         {
             try
             {
-                nav.NavigateTo("PdfPage", path);
+                nav.NavigateTo(ViewModelLocator.PdfPageKey, path);
             }
             catch (Exception e)
             {

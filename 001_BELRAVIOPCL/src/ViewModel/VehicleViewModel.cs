@@ -60,7 +60,7 @@ namespace BELRAVIO.PCL.ViewModel
         {
             referenceCode = reference.Code;
             referential = reference.VehicleList;
-            lang = CrossSettings.Current.GetValueOrDefault("lang", "fr");
+            lang = CrossSettings.Current.GetValueOrDefault(Constants.Lang, "fr");
 
             var brands = referential.Select(x => x.Marque).Distinct().OrderBy(x => x).ToList();
             brands.Insert(0, "--");
@@ -134,7 +134,7 @@ namespace BELRAVIO.PCL.ViewModel
             try
             {
                 List<ManualForRef> manualsGroupedByRef = await restApi.GetManuals(lang, referenceCode, KTypes[position].KType);
-                AnalyticsApi.LogEvent("Tecdoc_List_Manuals");
+                AnalyticsApi.LogEvent(Constants.FlurryTecdocListManuals);
                 Notices = new List<NoticeItem>();
                 foreach (var item in manualsGroupedByRef)
                 {
@@ -145,7 +145,7 @@ namespace BELRAVIO.PCL.ViewModel
                     }
                 }
                     
-                return Notices.Count > 0; ;
+                return Notices.Count > 0;
             }
             catch (Exception)
             {

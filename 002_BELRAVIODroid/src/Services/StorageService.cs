@@ -7,7 +7,7 @@ namespace BELRAVIO.Droid.Services
     public class StorageService : IStorageService
     {
         // On Android, Personal maps to the app's private files directory.
-        public string GetPathForFileAsync(string file) =>
+        public string GetPathForFile(string file) =>
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), file);
     }
 }
