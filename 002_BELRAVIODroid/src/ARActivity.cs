@@ -19,12 +19,11 @@ namespace BELRAVIO.Droid
     public class ARActivity : Activity
     {
         protected ArchitectView architectView;
-        private const string TITLE = "";
         const string WIKITUDE_SDK_KEY = "YOUR_WIKITUDE_SDK_KEY";
         /// <summary>
         /// Relative path of the AR world that OnPostCreate passes to ArchitectView.Load.
         /// </summary>
-        private string SAMPLE_WORLD_URL = "RA/index.html";
+        private string WORLD_URL = "RA/index.html";
         public BELRAVIO.PCL.Models.Reference reference;
 
 	public DetailViewModel Vm { get; set; }
@@ -44,15 +43,15 @@ namespace BELRAVIO.Droid
                 
                 this.Title = "";
 				// On Android, Personal maps to the app's private files directory.
-				String sdcarddir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
-				String sampleDirectory = "RA";
+				String personalDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+				String raDirectory = "RA";
 				// CreateDirectory returns the existing folder when it is already there, so this
 				// test passes on every launch. It also creates any missing parent folders for the
 				// nested paths below.
-				if (Directory.CreateDirectory(Path.Combine(sdcarddir, sampleDirectory)).Exists)
+				if (Directory.CreateDirectory(Path.Combine(personalDir, raDirectory)).Exists)
 				{
-					Directory.CreateDirectory(Path.Combine(sdcarddir, sampleDirectory + "/assets"));
-					Directory.CreateDirectory(Path.Combine(sdcarddir, sampleDirectory +"/"+reference+ "/assets"));
+					Directory.CreateDirectory(Path.Combine(personalDir, raDirectory + "/assets"));
+					Directory.CreateDirectory(Path.Combine(personalDir, raDirectory +"/"+reference+ "/assets"));
 				}
             
 
@@ -61,7 +60,7 @@ namespace BELRAVIO.Droid
                 try
                 {
 
-					Directory.CreateDirectory(Path.Combine(sdcarddir, "temp"));
+					Directory.CreateDirectory(Path.Combine(personalDir, "temp"));
 
 
 					WebClient client = new WebClient();
@@ -71,26 +70,26 @@ namespace BELRAVIO.Droid
 					var bytesMarker = await client.DownloadDataTaskAsync(uriMarker);
 
 					var localPathMarker = "RA/" + reference + "/assets/marker.wtc";
-					var fullpathMarker = Path.Combine(sdcarddir, localPathMarker);
+					var fullpathMarker = Path.Combine(personalDir, localPathMarker);
 					if (File.Exists(fullpathMarker))
 					{
 						File.Delete(fullpathMarker);
 					}
 					File.WriteAllBytes(fullpathMarker, bytesMarker);
 
-					if (File.Exists(Path.Combine(sdcarddir,"RA/" + reference + "/assets/model.wt3"))  )
+					if (File.Exists(Path.Combine(personalDir,"RA/" + reference + "/assets/model.wt3"))  )
 					{
-						File.Delete(Path.Combine(sdcarddir,"RA/" + reference + "/assets/model.wt3"));
+						File.Delete(Path.Combine(personalDir,"RA/" + reference + "/assets/model.wt3"));
 					}
                 
-                    if (!File.Exists(Path.Combine(sdcarddir, reference + "/RA/assets/model.wt3")))
+                    if (!File.Exists(Path.Combine(personalDir, reference + "/RA/assets/model.wt3")))
                     {
 						WebClient client2 = new WebClient();
 						Uri uriModel = new Uri(model);
 						var bytesModel = await client2.DownloadDataTaskAsync(uriModel);
 
 						var localPathModel = "RA/" + reference + "/assets/model.wt3";
-						var fullpathModel = Path.Combine(sdcarddir, localPathModel);
+						var fullpathModel = Path.Combine(personalDir, localPathModel);
 						if (File.Exists(fullpathModel))
 						{
 							File.Delete(fullpathModel);
@@ -99,17 +98,17 @@ namespace BELRAVIO.Droid
 
 						// File.Copy without overwrite throws when the target exists, so the shared
 						// copies are deleted before copying.
-						if (File.Exists(Path.Combine(sdcarddir, sampleDirectory + "/assets/model.wt3")))
+						if (File.Exists(Path.Combine(personalDir, raDirectory + "/assets/model.wt3")))
                         {
-							File.Delete(Path.Combine(sdcarddir, sampleDirectory + "/assets/model.wt3"));
+							File.Delete(Path.Combine(personalDir, raDirectory + "/assets/model.wt3"));
                         }
-                        if (File.Exists(Path.Combine(sdcarddir, sampleDirectory + "/assets/marker.wtc")))
+                        if (File.Exists(Path.Combine(personalDir, raDirectory + "/assets/marker.wtc")))
                         {
-							File.Delete(Path.Combine(sdcarddir, sampleDirectory + "/assets/marker.wtc"));
+							File.Delete(Path.Combine(personalDir, raDirectory + "/assets/marker.wtc"));
                         }
 
-						File.Copy(Path.Combine(sdcarddir, sampleDirectory + "/"+reference+"/assets/model.wt3"), Path.Combine(sdcarddir, sampleDirectory + "/assets/model.wt3"));
-						File.Copy(Path.Combine(sdcarddir, sampleDirectory + "/"+reference+ "/assets/marker.wtc"), Path.Combine(sdcarddir, sampleDirectory + "/assets/marker.wtc"));
+						File.Copy(Path.Combine(personalDir, raDirectory + "/"+reference+"/assets/model.wt3"), Path.Combine(personalDir, raDirectory + "/assets/model.wt3"));
+						File.Copy(Path.Combine(personalDir, raDirectory + "/"+reference+ "/assets/marker.wtc"), Path.Combine(personalDir, raDirectory + "/assets/marker.wtc"));
 
                         if (IsFinishing)
                         {
@@ -120,7 +119,7 @@ namespace BELRAVIO.Droid
                         if (architectView != null)
                         {
                             architectView.OnPostCreate();
-                            architectView.Load(SAMPLE_WORLD_URL);
+                            architectView.Load(WORLD_URL);
                             architectView.OnResume();
                         }
                     }
@@ -136,30 +135,30 @@ namespace BELRAVIO.Droid
 
 				// Deleted first for the same reason: the File.Copy calls below would throw on an
 				// existing target.
-				if (File.Exists(Path.Combine(sdcarddir, sampleDirectory + "/" + reference + "/assets/model.wt3")))
+				if (File.Exists(Path.Combine(personalDir, raDirectory + "/" + reference + "/assets/model.wt3")))
 				{
-					File.Delete(Path.Combine(sdcarddir, sampleDirectory + "/" + reference + "/assets/model.wt3"));
+					File.Delete(Path.Combine(personalDir, raDirectory + "/" + reference + "/assets/model.wt3"));
 				}
-				if (File.Exists(Path.Combine(sdcarddir, sampleDirectory + "/" + reference + "/assets/marker.wtc")))
+				if (File.Exists(Path.Combine(personalDir, raDirectory + "/" + reference + "/assets/marker.wtc")))
 				{
-					File.Delete(Path.Combine(sdcarddir, sampleDirectory + "/" + reference + "/assets/marker.wtc"));
+					File.Delete(Path.Combine(personalDir, raDirectory + "/" + reference + "/assets/marker.wtc"));
 				}
 				// In this branch model and marker are source file paths, and copying them keeps a
 				// per-reference copy.
-				File.Copy(model, Path.Combine(sdcarddir, sampleDirectory + "/" + reference + "/assets/model.wt3"));
-				File.Copy(marker, Path.Combine(sdcarddir, sampleDirectory + "/" + reference + "/assets/marker.wtc"));
+				File.Copy(model, Path.Combine(personalDir, raDirectory + "/" + reference + "/assets/model.wt3"));
+				File.Copy(marker, Path.Combine(personalDir, raDirectory + "/" + reference + "/assets/marker.wtc"));
 
-				if (File.Exists(Path.Combine(sdcarddir, sampleDirectory + "/assets/model.wt3")))
+				if (File.Exists(Path.Combine(personalDir, raDirectory + "/assets/model.wt3")))
 				{
-					File.Delete(Path.Combine(sdcarddir, sampleDirectory + "/assets/model.wt3"));
+					File.Delete(Path.Combine(personalDir, raDirectory + "/assets/model.wt3"));
 				}
-				if (File.Exists(Path.Combine(sdcarddir, sampleDirectory + "/assets/marker.wtc")))
+				if (File.Exists(Path.Combine(personalDir, raDirectory + "/assets/marker.wtc")))
 				{
-					File.Delete(Path.Combine(sdcarddir, sampleDirectory + "/assets/marker.wtc"));
+					File.Delete(Path.Combine(personalDir, raDirectory + "/assets/marker.wtc"));
 				}
 
-				File.Copy(Path.Combine(sdcarddir, sampleDirectory + "/" + reference + "/assets/model.wt3"), Path.Combine(sdcarddir, sampleDirectory + "/assets/model.wt3"));
-				File.Copy(Path.Combine(sdcarddir, sampleDirectory + "/" + reference + "/assets/marker.wtc"), Path.Combine(sdcarddir, sampleDirectory + "/assets/marker.wtc"));
+				File.Copy(Path.Combine(personalDir, raDirectory + "/" + reference + "/assets/model.wt3"), Path.Combine(personalDir, raDirectory + "/assets/model.wt3"));
+				File.Copy(Path.Combine(personalDir, raDirectory + "/" + reference + "/assets/marker.wtc"), Path.Combine(personalDir, raDirectory + "/assets/marker.wtc"));
                 this.launchRA();
             }
         }
@@ -167,7 +166,7 @@ namespace BELRAVIO.Droid
         private void launchRA()
         {
             architectView = this.FindViewById<ArchitectView>(Resource.Id.architectView);
-            int requiredFeatures = 2;
+            int requiredFeatures = ArchitectView.FeatureImageTracking;
             var config = new StartupConfiguration(WIKITUDE_SDK_KEY, requiredFeatures);
 
 			// The device's supported-feature mask must contain every bit of requiredFeatures. For
@@ -270,7 +269,7 @@ namespace BELRAVIO.Droid
                 }
 
                 try {
-                    architectView.Load (SAMPLE_WORLD_URL);
+                    architectView.Load (WORLD_URL);
                 } catch (Exception e) {
                     Console.WriteLine(e.ToString());
                 }

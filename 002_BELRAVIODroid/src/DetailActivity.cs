@@ -16,6 +16,7 @@ using Flurry.Analytics.Portable;
 using Square.Picasso;
 using BELRAVIO.Droid.Adapters;
 using BELRAVIO.Droid.Helpers;
+using BELRAVIO.PCL;
 using BELRAVIO.PCL.Models;
 using BELRAVIO.PCL.ViewModel;
 
@@ -101,9 +102,9 @@ namespace BELRAVIO.Droid
 
             if (DetailVm.Reference.PictureList.Count == 0)
             {
-                var answer = DetailVm.Reference.Code.StartsWith("CA") ? Resource.Drawable.Cassette : Resource.Drawable.Rouleau;
+                var placeholderId = DetailVm.Reference.Code.StartsWith("CA") ? Resource.Drawable.Cassette : Resource.Drawable.Rouleau;
 
-                pager.AddView(GetImageView(string.Empty, answer));
+                pager.AddView(GetImageView(string.Empty, placeholderId));
             }
             else
             {
@@ -119,7 +120,7 @@ namespace BELRAVIO.Droid
             {
                 var dataDocs = new Category
                 {
-                    Code = "DOCS",
+                    Code = Constants.CategoryDocuments,
                     Name = Resources.GetString(Resource.String.Documentation),
                     FeatureList = new ObservableCollection<Feature>()
                 };
@@ -138,7 +139,7 @@ namespace BELRAVIO.Droid
             {
                 var dataKits = new Category
                 {
-                    Code = "KITS",
+                    Code = Constants.CategoryKit,
                     Name = GetString(Resource.String.ExKits),
                     FeatureList = new ObservableCollection<Feature>()
                 };
@@ -153,12 +154,12 @@ namespace BELRAVIO.Droid
                 dataList.Add(dataKits);
             }
 
-            if (dataList.Any(x => x.Code == "ACC"))
+            if (dataList.Any(x => x.Code == Constants.CategoryHome))
             {
                 var header = LayoutInflater.Inflate(Resource.Layout.DetailsHeader, null);
                 var accs = header.FindViewById<LinearLayout>(Resource.Id.accView);
 
-                foreach (var acc in dataList.First(x => x.Code == "ACC").FeatureList)
+                foreach (var acc in dataList.First(x => x.Code == Constants.CategoryHome).FeatureList)
                 {
                     var child = LayoutInflater.Inflate(Resource.Layout.DetailAccItem, null);
                     child.FindViewById<TextView>(Resource.Id.accTitle).Text = acc.Name + ": ";
@@ -166,11 +167,11 @@ namespace BELRAVIO.Droid
                     accs.AddView(child);
                 }
 
-                dataList.RemoveAll(x => x.Code == "ACC");
+                dataList.RemoveAll(x => x.Code == Constants.CategoryHome);
                 featureList.AddHeaderView(header);
             }
 
-            dataList.Add(new Category { Code = "NOT", FeatureList = new ObservableCollection<Feature>(), Name = GetString(Resource.String.FindCommercial) });
+            dataList.Add(new Category { Code = Constants.CategoryNotices, FeatureList = new ObservableCollection<Feature>(), Name = GetString(Resource.String.FindCommercial) });
 
             featureList.SetAdapter(new FeaturesAdapter(this, dataList, DetailVm.Reference.KitList.ToList()));
             featureList.ChildClick += FeatureList_ChildClick;
@@ -194,7 +195,7 @@ namespace BELRAVIO.Droid
             }
 
             AnalyticsApi.LogEvent("ScannButtonInRefViewClicked");
-            GlobalNavigation.NavigateTo("ScanPage");
+            GlobalNavigation.NavigateTo(ViewModelLocator.ScanPageKey);
         }
 
         private void Fav_Click(object sender, EventArgs e)
@@ -228,7 +229,7 @@ namespace BELRAVIO.Droid
         {
             AnalyticsApi.LogEvent("HomeButtonInRefViewClicked");
             Finish();
-            GlobalNavigation.NavigateTo("HomePage");
+            GlobalNavigation.NavigateTo(ViewModelLocator.HomePageKey);
         }           
 
         [InjectOnClick(Resource.Id.RAbutton)]
@@ -269,7 +270,7 @@ namespace BELRAVIO.Droid
 
         private void FeatureList_GroupClick(object sender, ExpandableListView.GroupClickEventArgs e)
         {
-            if (dataList[e.GroupPosition].Code == "NOT")
+            if (dataList[e.GroupPosition].Code == Constants.CategoryNotices)
             {
                 DetailVm.ShowVehiclePickCommand.Execute(null);
             }
@@ -283,25 +284,25 @@ namespace BELRAVIO.Droid
 
             switch (dataList[e.GroupPosition].Code)
             {
-                case "DOCS":
+                case Constants.CategoryDocuments:
                     DetailVm.ShowPdfCommand.Execute(item.Value);
                     break;
-                case "KITS":
+                case Constants.CategoryKit:
                     if (DetailVm.Reference.KitList[e.ChildPosition].SoldAlone)
                     {
 
 						MainVm.ShowRefCommand.Execute(DetailVm.Reference.KitList[e.ChildPosition].Code);
 					}
 					break;
-				case "MAR":
+				case Constants.CategoryMarketing:
 					if (item.Value.StartsWith("http"))
 					{
                         var marketIntent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(item.Value));
                         StartActivity(marketIntent);
 					}
 					break;
-				case "VID":
-					GlobalNavigation.NavigateTo("Webview", item.Value);
+				case Constants.CategoryVideo:
+					GlobalNavigation.NavigateTo(ViewModelLocator.WebviewPageKey, item.Value);
 					break;
 			}
 
@@ -343,7 +344,7 @@ namespace BELRAVIO.Droid
 
 		private void ThePic_Click(object sender, EventArgs e)
 		{
-			GlobalNavigation.NavigateTo("Webview", ((View) sender).Tag.ToString());
+			GlobalNavigation.NavigateTo(ViewModelLocator.WebviewPageKey, ((View) sender).Tag.ToString());
 		}
 
 		protected override void FinishedInitializing()

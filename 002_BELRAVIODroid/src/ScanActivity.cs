@@ -59,7 +59,7 @@ namespace BELRAVIO.Droid
 		[InjectView(Resource.Id.scann_in_progress)]
 		ImageView scanInProg;
 		[InjectView(Resource.Id.stop_button_scan)]
-		ImageView animScan;
+		ImageView stopButton;
 		Camera camera;
 		Bitmap bmp;
 		/// <summary>
@@ -99,9 +99,9 @@ namespace BELRAVIO.Droid
 			// The loading HUD stays until Mask_SurfaceTextureAvailable finishes camera setup, or
 			// until OnPause hides it.
 			AndHUD.Shared.Show(this, Resources.GetString(Resource.String.chargement), maskType: MaskType.Clear);
-			Android.Views.Animations.Animation an = AnimationUtils.LoadAnimation(this, Resource.Drawable.AnimScan);
-			scanInProg.StartAnimation(an);
-			animScan.Click += ScanActivity_Click;
+			Android.Views.Animations.Animation animation = AnimationUtils.LoadAnimation(this, Resource.Drawable.AnimScan);
+			scanInProg.StartAnimation(animation);
+			stopButton.Click += StopButton_Click;
 			mask.SurfaceTextureAvailable += Mask_SurfaceTextureAvailable;
 			mask.SurfaceTextureDestroyed += Mask_SurfaceTextureDestroyed;
 			tessApi = new Com.Googlecode.Tesseract.Android.TessBaseAPI();
@@ -114,7 +114,7 @@ namespace BELRAVIO.Droid
 				finish = true;
 				Dialog.ShowError(Resources.GetString(Resource.String.msg_error_scan), Resources.GetString(Resource.String.error), Resources.GetString(Resource.String.retour_home_page), () =>
 					{
-						GlobalNavigation.NavigateTo("HomePage");
+						GlobalNavigation.NavigateTo(ViewModelLocator.HomePageKey);
 					});
 			}
 			// Turning off learning, adaptive matching and the system and frequency word lists
@@ -130,11 +130,11 @@ namespace BELRAVIO.Droid
 		/// <summary>
 		/// Releases the camera before leaving, so it is not held while the home page shows.
 		/// </summary>
-		private void ScanActivity_Click(object sender, EventArgs e)
+		private void StopButton_Click(object sender, EventArgs e)
 		{
 			ShutdownCamera();
 			Flurry.Analytics.Portable.AnalyticsApi.LogEvent("StopButtonInScannClicked");
-			GlobalNavigation.NavigateTo("HomePage");
+			GlobalNavigation.NavigateTo(ViewModelLocator.HomePageKey);
 		}
 
 		protected override void OnStart()
@@ -223,7 +223,7 @@ namespace BELRAVIO.Droid
 				}
 				Dialog.ShowError(msg, Resources.GetString(Resource.String.error), Resources.GetString(Resource.String.retour_home_page), () =>
 					{
-						GlobalNavigation.NavigateTo("HomePage");
+						GlobalNavigation.NavigateTo(ViewModelLocator.HomePageKey);
 					});
 			}
 			else
@@ -274,14 +274,14 @@ namespace BELRAVIO.Droid
 			//gris et contraste
 			image = GrayQuant.PixThresholdToBinary(image, 100);
 
-			Bitmap bitmap1 = WriteFile.WriteBitmap(image);
+			Bitmap binaryBitmap = WriteFile.WriteBitmap(image);
 
-			tessApi.SetImage(bitmap1);
+			tessApi.SetImage(binaryBitmap);
 			// SetRectangle takes left, top, width and height. The band starts a quarter of the way
 			// down and is a quarter of the image tall; for a 720-pixel-high image that is rows 180
 			// to 359.
 			tessApi.SetRectangle(0, image.Height / 4, image.Width, image.Height / 4);
-			string utf8Text = DecodeReference(tessApi.UTF8Text);
+			string reference = DecodeReference(tessApi.UTF8Text);
 
 
 			if (!bmp.IsRecycled)
@@ -291,11 +291,11 @@ namespace BELRAVIO.Droid
 				bmp = null;
 			}
 
-			if (!bitmap1.IsRecycled)
+			if (!binaryBitmap.IsRecycled)
 			{
-				bitmap1.Recycle();
-				bitmap1.Dispose();
-				bitmap1 = null;
+				binaryBitmap.Recycle();
+				binaryBitmap.Dispose();
+				binaryBitmap = null;
 			}
 
 			image.Recycle();
@@ -303,12 +303,12 @@ namespace BELRAVIO.Droid
 
 			// A match sets finish so no new frame is decoded, shows a status HUD and releases the
 			// camera. ShowRefCommand then receives the matched reference.
-			if (utf8Text != string.Empty)
+			if (reference != string.Empty)
 			{
 				finish = true;
 				AndHUD.Shared.Show(this, Resources.GetString(Resource.String.lecture_reference), -1, maskType: MaskType.Clear);
 				ShutdownCamera();
-				Vm.ShowRefCommand.Execute(utf8Text);
+				Vm.ShowRefCommand.Execute(reference);
 			}
 		}
 
@@ -380,10 +380,10 @@ namespace BELRAVIO.Droid
 			// 180, or width exceeds height at 90 or 270; that case uses the first table and every
 			// other case the second. For example, 1080×1920 at Rotation0 gives 90. The method also
 			// writes the degrees field.
-			var rotation = context.WindowManager.DefaultDisplay;
-			var orientation = rotation.Rotation;
+			var display = context.WindowManager.DefaultDisplay;
+			var orientation = display.Rotation;
 			DisplayMetrics metrics = new DisplayMetrics();
-			rotation.GetMetrics(metrics);
+			display.GetMetrics(metrics);
 			var width = metrics.WidthPixels;
 			var height = metrics.HeightPixels;
 			if (((orientation == SurfaceOrientation.Rotation0 || orientation == SurfaceOrientation.Rotation180) && height > width) || ((orientation == SurfaceOrientation.Rotation90 || orientation == SurfaceOrientation.Rotation270) && width > height))
@@ -438,7 +438,7 @@ namespace BELRAVIO.Droid
 							 Flurry.Analytics.Portable.AnalyticsApi.LogError("ScanActivity: Aucune caméra disponible sur le téléphone.", new System.Exception());
 							 Dialog.ShowError(Resources.GetString(Resource.String.msg_error_camera), Resources.GetString(Resource.String.error), Resources.GetString(Resource.String.retour_home_page), () =>
 						 	 {
-						 		 GlobalNavigation.NavigateTo("HomePage");
+						 		 GlobalNavigation.NavigateTo(ViewModelLocator.HomePageKey);
 						 	 });
 						 }
 
@@ -464,7 +464,7 @@ namespace BELRAVIO.Droid
 							 Flurry.Analytics.Portable.AnalyticsApi.LogError("ScanActivity: Impossible d'utiliser la caméra arrière du téléphone.", ex);
 							 Dialog.ShowError(Resources.GetString(Resource.String.msg_error_camera), Resources.GetString(Resource.String.error), Resources.GetString(Resource.String.retour_home_page), () =>
 							 {
-								 GlobalNavigation.NavigateTo("HomePage");
+								 GlobalNavigation.NavigateTo(ViewModelLocator.HomePageKey);
 							 });
 						 }
 
@@ -473,7 +473,7 @@ namespace BELRAVIO.Droid
 							 Flurry.Analytics.Portable.AnalyticsApi.LogError("ScanActivity: Caméra arrière indisponible.", new System.Exception());
 						 	 Dialog.ShowError(Resources.GetString(Resource.String.msg_error_camera), Resources.GetString(Resource.String.error), Resources.GetString(Resource.String.retour_home_page), () =>
 						 	 {
-						 		 GlobalNavigation.NavigateTo("HomePage");
+						 		 GlobalNavigation.NavigateTo(ViewModelLocator.HomePageKey);
 						 	 });
 						 	 return;
 						 }
@@ -528,7 +528,7 @@ namespace BELRAVIO.Droid
 							 Flurry.Analytics.Portable.AnalyticsApi.LogError("ScanActivity: Problème pour paramétrer la caméra.", ex);
 							 Dialog.ShowError(Resources.GetString(Resource.String.msg_error_camera), Resources.GetString(Resource.String.error), Resources.GetString(Resource.String.retour_home_page), () =>
 							 {
-								 GlobalNavigation.NavigateTo("HomePage");
+								 GlobalNavigation.NavigateTo(ViewModelLocator.HomePageKey);
 							 });
 							 return;
 						 }
@@ -541,10 +541,7 @@ namespace BELRAVIO.Droid
 
 						 for (uint i = 0; i < bufferQueueLength; i++)
 						 {
-							 using (var buffer = new ApxLabs.FastAndroidCamera.FastJavaByteArray(bufferSize))
-							 {
-								 camera.AddCallbackBuffer(new ApxLabs.FastAndroidCamera.FastJavaByteArray(bufferSize));
-							 }
+							 camera.AddCallbackBuffer(new ApxLabs.FastAndroidCamera.FastJavaByteArray(bufferSize));
 						 }
 
 						 // Registered last, so frames only arrive once the sizes and buffers are

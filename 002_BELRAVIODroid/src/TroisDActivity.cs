@@ -14,7 +14,7 @@ namespace BELRAVIO.Droid
     public class TroisDActivity : Activity
     {
 		String url3D;
-		WebView web_view;
+		WebView webView;
         
         protected override void OnCreate(Bundle bundle)
         {
@@ -24,9 +24,9 @@ namespace BELRAVIO.Droid
 			url3D = this.Intent.GetStringExtra("3DURL");
 			url3D = "https://"+url3D;
 
-            this.web_view =FindViewById<WebView>(Resource.Id.webView3D);
-			web_view.Settings.JavaScriptEnabled = true;
-			web_view.LoadUrl("" + url3D);
+            this.webView =FindViewById<WebView>(Resource.Id.webView3D);
+			webView.Settings.JavaScriptEnabled = true;
+			webView.LoadUrl(url3D);
 		}
 			
     }

@@ -15,7 +15,7 @@ namespace BELRAVIO.Droid
     public class WebviewActivity : ActivityBaseEx
     {
         [InjectView(Resource.Id.simpleImageView)]
-        private WebView siv;
+        private WebView webView;
 
         protected override void OnCreate(Bundle bundle)
         {
@@ -30,12 +30,12 @@ namespace BELRAVIO.Droid
 	        ActionBar.Title = Resources.GetString(Resource.String.ApplicationName);
 	        ActionBar.SetIcon(new ColorDrawable(Color.Transparent));
 	        
-	        siv.Settings.SetSupportZoom(true);
-	        siv.Settings.BuiltInZoomControls = true;
-	        siv.Settings.UseWideViewPort = true;
-	        siv.Settings.LoadWithOverviewMode = true;
-			siv.Settings.JavaScriptEnabled = true;
-			siv.LoadUrl(url);
+	        webView.Settings.SetSupportZoom(true);
+	        webView.Settings.BuiltInZoomControls = true;
+	        webView.Settings.UseWideViewPort = true;
+	        webView.Settings.LoadWithOverviewMode = true;
+			webView.Settings.JavaScriptEnabled = true;
+			webView.LoadUrl(url);
 
 			AnalyticsApi.LogEvent("Access_FullScreenImageView");
         }
